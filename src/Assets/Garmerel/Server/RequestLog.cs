@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+using MiniJSON;
+using ZalmeNex;
+using Newtonsoft.Json.Linq;
+using FullInspector;
+using UnityEngine.SceneManagement;
+
+namespace Garmerel.Server
+{
+	public class RequestLog : Request
+	{
+		protected static string method = "mobile.log";
+
+		public static void Default(string log, Action<ResponseStatus, JToken> callback = null)		
+		{
+			Query query = GetDefaultQuery(log);
+			string pid = SettingsManager.GetPlatform();
+			if (pid == "local")
+			{
+				pid = "and";
+			}
+			query.platform = pid;
+			query.method = method;
+			Server.instance.SendRequest(query, callback);
+		}
+
+		protected static Query GetDefaultQuery(string log)
+		{
+			Query query = new Query();
+			query.Add("log", log);
+			AddRequiredFieids(ref query);
+			return query;
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using UnityEngine;
+using MiniJSON;
+using ZalmeNex;
+using Newtonsoft.Json.Linq;
+using FullInspector;
+using UnityEngine.SceneManagement;
+
+namespace Garmerel.Server
+{
+	public class RequestOvertaking : Request
+	{
+		protected static string method = "mobile.overtaking";
+
+		public static void Default(int level, int distance, Action<ResponseStatus, JToken> callback = null)		
+		{
+			Query query = GetDefaultQuery(level, distance);
+			string pid = SettingsManager.GetPlatform();
+			if (pid == "local")
+			{
+				pid = "and";
+			}
+			query.platform = pid;
+			query.method = method;
+			Server.instance.SendRequest(query, callback);
+		}
+
+		protected static Query GetDefaultQuery(int level, int distance)
+		{
+			Query query = new Query();
+			query.Add("level", level.ToString());
+			query.Add("distance", distance.ToString());
+			AddRequiredFieids(ref query);
+			return query;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MesozoicBehaviour : ILevel {
+	Vector3 vec1 = new Vector3(0.0f, 1.24f, 0.0f);
+	Vector3 vec2 = new Vector3(0.0f, -0.5f, 0.0f);
+
+	public void AddDecor(ref Dictionary<int, int> objsOnLevel) {
+		objsOnLevel.Add(111, 1);
+		objsOnLevel.Add(1040, 25);
+		objsOnLevel.Add(1042, 10);
+		objsOnLevel.Add(1043, 10);
+		objsOnLevel.Add(1044, 10);
+		objsOnLevel.Add(1045, 10);
+		objsOnLevel.Add(1057, 10);
+		objsOnLevel.Add(1058, 10);
+		objsOnLevel.Add(1059, 10);
+		objsOnLevel.Add(1060, 10);
+		objsOnLevel.Add(1047, 15);
+		objsOnLevel.Add(1048, 10);
+		objsOnLevel.Add(1049, 2);
+	}
+
+	public void SetDecorCount(ref int[] values) {
+		values[0] = 5;
+		values[1] = 5;
+	}
+
+	public void SetBackground(out int[] commonEvent, out int[] specialEvent) {
+		commonEvent   = new int[] { 1040, 1041 };
+		specialEvent = new int[] { 1047, 1056 };
+	}
+
+	public void SetKeyPath(ref Dictionary<int, string> constDictionary) {
+		foreach (var item in Garmerel.Constants.CELL.LEVEL.MESOZOIC.keyPath) {
+			constDictionary.Add(item.Key, item.Value);
+		}
+
+		constDictionary.Add(111, Garmerel.Constants.CELL.keyPath[111]);	
+	}
+
+	public void CreateEventDecor(List<CellUnit> cellUnits, bool isLast, Vector3 backgroundPos, int i) {
+		if (Player.Contollers.level.isEventStarted && !isLast) return;
+
+		var pos = vec1;
+		if (isLast) {
+			pos = vec2;
+			Player.Contollers.level.isEventStarted = false;
+		}
+
+		if (i == 2) {
+			cellUnits.Add(new CellUnit("doorM", new Vector3[3] { backgroundPos - pos, Vector3.zero, Vector3.zero }));
+		} else {
+			cellUnits.Add(new CellUnit("enterM", new Vector3[3] { backgroundPos - pos, Vector3.zero, Vector3.zero }));
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class DestroyOnPlayed : MonoBehaviour {
+
+    private AudioSource audioSource;
+
+	void Awake () {
+        audioSource = GetComponent<AudioSource>();
+	}
+	
+	void Update () {
+        if (!audioSource.isPlaying)
+        {
+            Destroy(gameObject);
+        }
+	}
+}

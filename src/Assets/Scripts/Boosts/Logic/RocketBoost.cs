@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Rocket : Boost {
+
+    protected override void OnTriggerEnter2D(Collider2D collider) {
+        base.OnTriggerEnter2D(collider);
+        if (collider.tag.Equals("Player") && isAvailable()) {
+            Player.Contollers.character.SpecialMode();
+        }
+    }
+    
+}

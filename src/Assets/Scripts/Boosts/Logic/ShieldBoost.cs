@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Shield : Boost {
+
+    protected override void OnTriggerEnter2D(Collider2D collider)
+    {
+        base.OnTriggerEnter2D(collider);
+    }
+}

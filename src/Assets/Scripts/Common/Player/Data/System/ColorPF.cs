@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Garmerel.Extension {
+	public static class ColorPF {
+
+		/// <summary>
+		/// Transforms Color32 into HEX.
+		/// </summary>
+		/// <returns>The HE.</returns>
+		/// <param name="color">Color.</param>
+		public static string ToHex(Color color)
+		{
+			Color32 color32 = color;
+			string hex = "#" + color32.r.ToString ("X2") + color32.g.ToString ("X2") + color32.b.ToString ("X2");
+			return hex;
+		}
+	}
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TutorialData : MonoBehaviour
+{
+    [SerializeField] public Vector2[] circleSizes;
+} 

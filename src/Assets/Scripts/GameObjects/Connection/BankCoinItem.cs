@@ -1,0 +1,65 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+
+public class BankCoinItem : MonoBehaviour
+{
+	[SerializeField]
+	Image image;
+
+	[SerializeField]
+	Text count;
+
+	[SerializeField]
+	Button button;
+
+	[SerializeField]
+	Text buttonText;
+
+	[SerializeField]
+	Sprite[] images;
+
+	public void Load(BankLibItem lib, string price, Action<string> callback)
+	{
+		count.text = lib.amount.ToString();
+
+		buttonText.text = price;
+
+		LoadImage(lib.id);
+
+		button.onClick.AddListener(
+			() =>
+			{
+				AudioManager.instance.PlaySound(AudioClips.BankButton, false);
+				
+				if(callback != null)
+				{
+					callback(lib.identifier);
+				}
+			});
+	}
+
+	void LoadImage(int id)
+	{
+
+		switch(id)
+		{
+		case 1:
+			image.sprite = images[0];
+			break;
+		case 2:
+			image.sprite = images[1];
+			break;
+		case 3:
+			image.sprite = images[2];
+			break;
+		case 4:
+			image.sprite = images[3];
+			break;
+		case 5:
+			image.sprite = images[4];
+			break;
+		}
+	}
+
+}

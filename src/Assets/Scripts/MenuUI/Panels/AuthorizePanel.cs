@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Garmerel.UI;
+
+public class AuthorizePanel : Panel
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+
+    public void DestroyPanel()
+    {
+        DestroyIt();
+    }
+}

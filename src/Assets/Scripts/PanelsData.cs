@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PanelsData : MonoBehaviour 
+{
+	public PanelPrefabs prefabs;
+}

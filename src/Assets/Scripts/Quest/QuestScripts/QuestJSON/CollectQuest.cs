@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class CollectQuest : QuestLibItem
+{
+    [SerializeField]
+    public string item;
+}

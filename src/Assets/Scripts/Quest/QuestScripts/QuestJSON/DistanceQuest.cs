@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class DistanceQuest : QuestLibItem
+{
+    [UnityEngine.SerializeField]
+    public bool isSpecialEvent;
+}

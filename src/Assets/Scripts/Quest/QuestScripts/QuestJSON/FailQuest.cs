@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class FailQuest : QuestLibItem
+{   
+    [UnityEngine.SerializeField]
+    public string obstacleType;   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class LocationQuest : QuestLibItem
+{
+    [SerializeField]
+    public int locationID;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class RessurectQuest : QuestLibItem
+{
+    [SerializeField]
+    public int count;
+}

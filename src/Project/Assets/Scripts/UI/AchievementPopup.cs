@@ -1,0 +1,17 @@
+using UnityEngine;
+using Garmerel.UI;
+
+public class AchievementPopup : Popup {
+	
+	private void Start() {
+		if(Random.Range(0, 10) % 2 == 0) {
+			GetComponent<Animator>().Play("ShowLeft");
+		} else {
+			GetComponent<Animator>().Play("ShowRight");
+		}
+		
+		AudioManager.instance.PlaySound(AudioClips.RamBubble);
+
+		GetComponent<RectTransform>().anchoredPosition = new Vector2(-150, 240);
+	}
+}

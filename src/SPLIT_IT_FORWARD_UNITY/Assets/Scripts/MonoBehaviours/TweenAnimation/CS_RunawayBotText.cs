@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RunawayBotText : MonoBehaviour
+{
+    public void OnEnd()
+    {
+        gameObject.SetActive(false);
+    }
+}

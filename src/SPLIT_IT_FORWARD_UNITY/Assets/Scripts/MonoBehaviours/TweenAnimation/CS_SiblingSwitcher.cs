@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SiblingSwitcher: MonoBehaviour
+{
+    public void SetSiblingIndex(int index)
+    {
+        this.GetComponent<Transform>().SetSiblingIndex(index);
+    }
+}
