@@ -37,7 +37,6 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) { Bools[name] = value; }
-		public bool GetBool(string name) { bool v; return Bools.TryGetValue(name, out v) && v; }
 		public void StartPlayback() { playback = true; }
 		public void StopPlayback() { playback = false; }
 

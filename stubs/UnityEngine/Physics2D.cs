@@ -37,7 +37,7 @@ namespace UnityEngine
 
 	public sealed class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one, offset;
+		public Vector2 size = new Vector2(1, 1), offset;
 		public override Bounds bounds
 		{
 			get

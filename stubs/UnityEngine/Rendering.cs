@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (Unity 4/5 engine API): Renderer visibility against Camera.main's orthographic view, SpriteRenderer, Sprite, Texture2D, Camera, Gizmos; nothing is drawn.
+// Stand-in for UnityEngine (Unity 4/5 engine API): Renderer visibility against Camera.main's orthographic view, SpriteRenderer, Sprite, Texture2D, Camera, Gizmos, GUILayout; nothing is drawn.
 using System.Linq;
 
 namespace UnityEngine
@@ -91,6 +91,12 @@ namespace UnityEngine
 			var c = transform.position;
 			return new Vector3(((p.x - c.x) / (orthographicSize * 2 * aspect) + 0.5f) * Screen.width, ((p.y - c.y) / (orthographicSize * 2) + 0.5f) * Screen.height, p.z - c.z);
 		}
+	}
+
+	// Immediate-mode GUI: nothing is drawn, so no button is ever pressed.
+	public static class GUILayout
+	{
+		public static bool Button(string text) { return false; }
 	}
 
 	public static class Gizmos

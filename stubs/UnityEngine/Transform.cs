@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine (Unity 4/5 engine API): Transform hierarchy (no rotation of positions) and RectTransform as stored values.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -74,14 +75,12 @@ namespace UnityEngine
 		}
 		public Transform FindChild(string name) { return Find(name); }
 
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null) return;
 			m_Parent.children.Remove(this);
-			m_Parent.children.Insert(Mathf.Clamp(index, 0, m_Parent.children.Count), this);
+			m_Parent.children.Insert(Math.Max(0, Math.Min(index, m_Parent.children.Count)), this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 	}
 
 	public class RectTransform : Transform

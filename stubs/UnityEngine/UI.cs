@@ -60,6 +60,7 @@ namespace UnityEngine.UI
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
+		public Animator animator { get { return GetComponent<Animator>(); } }
 	}
 
 	public class Button : Selectable
