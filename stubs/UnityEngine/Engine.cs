@@ -193,7 +193,7 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get; internal set; }
 		public static string streamingAssetsPath { get; internal set; }
-		public static string loadedLevelName { get; internal set; }
+		public static string loadedLevelName { get; internal set; } = "";
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static bool runInBackground { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
@@ -238,7 +238,6 @@ namespace UnityEngine
 			string name = path.Split('/').Last();
 			if (type == typeof(Sprite)) o = Sprite.Create(null, new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
 			else if (type == typeof(AudioClip)) o = new AudioClip();
-			else if (type == typeof(Texture2D)) o = new Texture2D(1, 1);
 			else { Engine.assetDepth++; o = new GameObject(name); Engine.assetDepth--; }
 			o.name = name;
 			return cache[key] = o;

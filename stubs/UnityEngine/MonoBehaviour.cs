@@ -98,7 +98,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1 : 0; } }
 	}
 
 	// A running coroutine: a step runs until the next yield; what it yields says when it goes on.

@@ -71,7 +71,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { if (task != null) task.Wait(); return true; } }
-		public float progress { get { return isDone ? 1 : 0; } }
 		public string error { get { return isDone ? m_Error : null; } }
 		public byte[] bytes { get { return isDone ? m_Bytes : null; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(m_Bytes).TrimStart('\uFEFF') : null; } }
