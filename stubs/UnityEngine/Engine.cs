@@ -135,7 +135,8 @@ namespace UnityEngine
 				g.transform.SetParentRaw(null);
 				objects.Remove(g);
 			}
-			else if (o is Component && !(o is Transform)) { DestroyComponent((Component)o); ((Component)o).go.components.Remove((Component)o); }
+			else if (o is Transform) return;
+			else if (o is Component) { DestroyComponent((Component)o); ((Component)o).go.components.Remove((Component)o); }
 			else o.destroyed = true;
 		}
 

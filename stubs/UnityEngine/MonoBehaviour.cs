@@ -149,7 +149,7 @@ namespace UnityEngine
 		{
 			done = true;
 			Engine.coroutines.Remove(this);
-			if (child != null && child.wait != null && !child.done) child.Stop();
+			if (child != null && !child.done) child.Stop();
 		}
 
 		// Resumed after Update; WaitForEndOfFrame ones at the end of the frame.
