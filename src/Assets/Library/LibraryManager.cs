@@ -1,4 +1,3 @@
-using FullInspector;
 using Newtonsoft.Json.Linq;
 using ZalmeNex;
 using Garmerel.Server;

@@ -1,5 +1,4 @@
 using System;
-using DataModel;
 using UnityEngine;
 using UnityEngine.UI;
 using ZalmeNex;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DataModel;
 using Garmerel.UI;
 
 public class StartUI : UIScene {

@@ -103,3 +103,11 @@ public class SceneManager : MonoBehaviour {
 		}
 	}
 }
+
+public enum Scenes
+{
+	LoadScene,
+	StartScene,
+	MainMenuScene,
+	LevelScene
+}

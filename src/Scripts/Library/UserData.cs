@@ -555,3 +555,12 @@ public class PlayerLocationData
         };
     }
 }
+
+public class DistanceInfo
+{
+    public float distance;
+    public float withoutObstacleDistance;
+    public float withoutCoinsDistance;
+    public float withoutCabageDistance;
+    public Dictionary<int, int> boostsDistance;
+}

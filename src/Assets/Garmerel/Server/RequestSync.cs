@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using MiniJSON;
 using ZalmeNex;
 using Newtonsoft.Json.Linq;
-using FullInspector;
 using UnityEngine.SceneManagement;
 using System.Linq;
 

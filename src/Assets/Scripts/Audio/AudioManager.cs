@@ -156,3 +156,53 @@ class AudioManagerClip
     [SerializeField]
     public AudioClip[] audioClip;
 }
+
+public enum AudioClips
+{
+    BankButton,
+    Bucket,
+    ButtonClick,
+    Cabage,
+    ChangeWindow,
+    Chiсken,
+    Coin,
+    Crash,
+    Dodge,
+    Duck,
+    FailWindow,
+    Farmer,
+    House,
+    Jump,
+    Leaves,
+    Magnet,
+    MenuMusic,
+    MusicInRun,
+    MusicInRunLoop,
+    OpenLocation,
+    PauseWindow,
+    Pig,
+    PitFall,
+    RamBubble,
+    Rocket,
+    Run,
+    ShopButton,
+    ShopBuy,
+    Stone,
+    Tractor,
+    Wood
+}
+
+public enum AudioSources
+{
+    Bucket,
+    Chiken,
+    Duck,
+    Farmer,
+    House,
+    Leaves,
+    Pig,
+    Pit,
+    Stone,
+    Tractor,
+    Wood
+}

@@ -58,7 +58,9 @@ namespace Garmerel.Server
         public enum ResponseStatus
         {
             READY,
-            ERROR
+            ERROR,
+            Completed = READY,
+            Success = READY
         }
         
         protected static void AddRequiredFieids(ref Query query)
@@ -124,6 +126,18 @@ namespace Garmerel.Server
 
             return signature;
         }
+    }
+
+    public interface IServer
+    {
+        void SendRequest(Query query, Action<Request.ResponseStatus, JToken> callback);
+    }
+
+    public class RequestState
+    {
+        public Query query;
+        public Action<Request.ResponseStatus, JToken> callback;
+        public int counter;
     }
 
     public class Server : Garmerel.Server.IServer

@@ -86,7 +86,7 @@ public class BankCoinsPanel : Panel
         int bal = BankLibrary.instance.GetByIdentifier(productIdentifier).amount;
         UserData.instance.money.AddCount(PriceLibrary.CURRENCY[0], bal);
         UserData.instance.Save();
-        AndroidBankManager.instance.Consume(productIdentifier);
+        AndroidBankManager.instance.Consume(productIdentifier, null);
     }
 
     private void OnProductsGet(BankManager.productRetrieveResults result)

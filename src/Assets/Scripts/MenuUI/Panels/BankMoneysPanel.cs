@@ -65,7 +65,7 @@ public class BankMoneysPanel : Panel
         UserData.instance.money.AddCount(PriceLibrary.CURRENCY[1], bal);
 
         UserData.instance.Save();
-        AndroidBankManager.instance.Consume(productIdentifier);
+        AndroidBankManager.instance.Consume(productIdentifier, null);
     }
 
     private void OnProductsGet(BankManager.productRetrieveResults result)

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Garmerel.Json;
 
 [Serializable]
 public class QuestData

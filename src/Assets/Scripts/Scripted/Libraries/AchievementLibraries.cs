@@ -76,3 +76,24 @@ public class AchievementsLibrary : BaseLibrary
         return conditionList;
     }
 }
+
+[System.Serializable]
+public class AchievementLibItem : BaseLibItem
+{
+    [SerializeField]
+    public AchievementCondition achievementCondition;
+
+    [SerializeField]
+    public string googleAchievemetID;
+}
+
+[System.Serializable]
+public class AchievementCondition
+{
+    public string type;
+    public string mainModifier;
+    public string optionalModifier;
+    public string targetInfo;
+    public string toString;
+    public int needCount;
+}

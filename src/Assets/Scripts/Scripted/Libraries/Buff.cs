@@ -11,6 +11,14 @@ public class BuffLibrary : BaseLibrary
 	[SerializeField]
 	public List<BuffLibItem> items = new List<BuffLibItem>();
 
+	public enum Buffs
+	{
+		Coin = 1,
+		Pepper = 2,
+		Heart = 3,
+		Gold_Horseshoe = 5
+	}
+
 	public static BuffLibrary instance { get; private set; }
 
 	public override void Init()
@@ -23,4 +31,9 @@ public class BuffLibrary : BaseLibrary
 	{
 		return (BuffLibItem)base.GetBaseItem(id);
 	}
+}
+
+public static class BuffTypes
+{
+	public const int Life = (int)BuffLibrary.Buffs.Heart;
 }

@@ -38,3 +38,25 @@ public class PlatformActionLibrary : BaseLibrary
         return (PlatformActionLibItem)base.GetBaseItem(id);
     }
 }
+
+public enum PlatformAction
+{
+    Invite = PlatformActionLibrary.INVITE
+}
+
+public enum PlatformActions
+{
+    RUN_RESULT = PlatformActionLibrary.SHARE,
+    TAKE_FIRST_PLACE = PlatformActionLibrary.FIRST_PLACE,
+    OVER_TAKE_FRIEND = PlatformActionLibrary.OVERTAKE,
+    CHANGE_RECORD = PlatformActionLibrary.NEW_RECORD,
+    CALL_FRIENDS_PESULT = PlatformActionLibrary.INVITE
+}
+
+public static class PlatformActionLib
+{
+    public enum AllMechActions
+    {
+        Invite = PlatformActionLibrary.INVITE
+    }
+}

@@ -25,3 +25,9 @@ public class PriceLibrary : BaseLibrary
         return items.Find(i => i.name == name);
     }
 }
+
+public enum Currency
+{
+    Coins,
+    Moneys
+}

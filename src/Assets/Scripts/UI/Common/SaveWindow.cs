@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Garmerel.Net;
 using Garmerel.UI;
 using UnityEngine.Events;
 
@@ -258,4 +257,13 @@ public class SaveWindow : Window
 
         Player.Contollers.level.restartPrice = calculatedPrice;
     }
+}
+
+[System.Flags]
+public enum SaveButtons
+{
+    Undefined = 0,
+    Free = 1,
+    Buff = 2,
+    ForMoney = 4
 }

@@ -30,7 +30,7 @@ public class SkillsPanel : Panel {
 					Dismiss();
 				}
 
-				WindowsDelegate.instance.ShowLocationInfo(LevelController.id, new int[4]{(int)BUFFS.SWORD, (int)BUFFS.DOUBLE, (int)BUFFS.LIFE, (int)BUFFS.MAGNET});
+				WindowsDelegate.instance.ShowLocationInfo(LevelController.id, new int[4]{(int)BuffLibrary.Buffs.Coin, (int)BuffLibrary.Buffs.Gold_Horseshoe, (int)BuffLibrary.Buffs.Heart, (int)BuffLibrary.Buffs.Pepper});
 			});
 		}
 

@@ -48,6 +48,12 @@ public class PlayerSkinsData
 		return new List<int>(this.skins);
 	}
 
+	public void LoadFromSave (JToken source)
+	{
+		this.skins = source["ids"].ToObject<List<int>>();
+		this.currentSkin = (int)source["current"];
+	}
+
 	public JObject ToJson ()
 	{
 		JObject items = new JObject ();

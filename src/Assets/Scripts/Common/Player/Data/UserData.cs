@@ -374,6 +374,12 @@ public class UserData
 		return result.ToString ();
 	}
 
+	public static string SkinForSync ()
+	{
+		if (dataJson == null) { return string.Empty;}
+		return dataJson["skins"].ToString ();
+	}
+
 	public static string BuffForSync ()
 	{
 		if (dataJson == null) { return string.Empty;}

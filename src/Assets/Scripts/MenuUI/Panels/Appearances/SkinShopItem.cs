@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Garmerel.Utils;
 using Garmerel.Constants;
-using Garmerel.Networking;
 using System;
 using Garmerel;
 

@@ -13,3 +13,13 @@ public class CellLibItem : BaseLibItem
     [SerializeField]
     public ObstacleProperty obstacleProperty;
 }
+
+[System.Serializable]
+public class ObstacleProperty
+{
+    public bool isJumpable;
+    public bool isBreakable;
+    public bool isMovable;
+    public bool isPit;
+    public bool isDestroyableByJump;
+}

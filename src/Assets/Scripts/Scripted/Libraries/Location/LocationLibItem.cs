@@ -207,3 +207,34 @@ public class BundleData
         }
     }
 }
+
+/// <summary>
+/// Speed of the run in location.
+/// </summary>
+[System.Serializable]
+public class Speed
+{
+	public float min;
+	public float max;
+	public float deltaSpeed;
+	public float deltaSpeedUp;
+}
+
+public enum Difficulty
+{
+	Undefined,
+	Tutorial,
+	First,
+	Simple,
+	Medium,
+	Hard
+}
+
+public enum BlockType
+{
+	Undefined,
+	First,
+	Common,
+	Special,
+	Transport
+}

@@ -76,7 +76,7 @@ public class RateWindow : Window
 		}
 		else
 		{
-			Application.OpenURL("Controls.instance.supportPage");
+			Application.OpenURL(Controls.instance.supportPage);
 		}
 		
 		UserData.instance.isRated = true;

@@ -272,10 +272,10 @@ public class ResultWindow : Window
 		var libItem = LocationLibrary.instance.GetItem(LevelController.id);
 		var url = string.Format("{0}{1}", Controls.instance.Url, libItem.bundle.url);
 		
-		if (DLCManager.isCached(url))
+		if (DLCManager.isCached(url, 0))
 		{
-			StartCoroutine(DLCManager.DownloadAssetBundle(url, cachedVersion: Convert.ToUInt32(libItem.bundle.crc), name: "preview_" + LevelController.id, 
-				completed: (UnityEngine.Object obj) => {
+			StartCoroutine(DLCManager.DownloadAssetBundle(url, 0, crc: Convert.ToUInt32(libItem.bundle.crc), name: "preview_" + LevelController.id, 
+				callback: (UnityEngine.Object obj) => {
 					var _texture = obj as Texture2D;
 					preview.sprite = Sprite.Create (_texture, new Rect(0, 0, _texture.width, _texture.height), new Vector2(.5f, .5f));
 				}));

@@ -44,7 +44,7 @@ namespace Garmerel.Components.Animation
 
                 if (spriteRenderer != null)
                 {
-                    spriteRenderer.color = new Color(
+                    spriteRenderer.color = new UnityEngine.Color(
                         spriteRenderer.color.r,
                         spriteRenderer.color.g,
                         spriteRenderer.color.b,
@@ -74,7 +74,7 @@ namespace Garmerel.Components.Animation
 
                 if (spriteRenderer != null)
                 {
-                    spriteRenderer.color = new Color(
+                    spriteRenderer.color = new UnityEngine.Color(
                         spriteRenderer.color.r,
                         spriteRenderer.color.g,
                         spriteRenderer.color.b,
@@ -109,7 +109,7 @@ namespace Garmerel.Components.Animation
 
                     if (spriteRenderer != null)
                     {
-                        spriteRenderer.color = new Color(
+                        spriteRenderer.color = new UnityEngine.Color(
                             spriteRenderer.color.r,
                             spriteRenderer.color.g,
                             spriteRenderer.color.b,
@@ -127,7 +127,7 @@ namespace Garmerel.Components.Animation
 
                     if (spriteRenderer != null)
                     {
-                        spriteRenderer.color = new Color(
+                        spriteRenderer.color = new UnityEngine.Color(
                             spriteRenderer.color.r,
                             spriteRenderer.color.g,
                             spriteRenderer.color.b,

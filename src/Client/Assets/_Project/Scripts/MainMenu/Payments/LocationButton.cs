@@ -5,7 +5,6 @@ using System;
 using UnityEngine.UI;
 using Garmerel;
 using Garmerel.Utils;
-using Assets.Scripts.Extensions;
 
 public class LocationButton : MonoBehaviour {
    [SerializeField]
@@ -118,7 +117,7 @@ public class LocationButton : MonoBehaviour {
 			SetPassCount(needPassCount);
 			SetCallback(() =>
 			{
-				WindowsDelegate.instance.ShowLocationInfo(levelID, new int[] {(int)CellWindowStates.ChooseLevel, (int)CellWindowStates.ChooseStar, (int)CellWindowStates.ChooseGame, (int)CellWindowStates.StartScreen});
+				WindowsDelegate.instance.ShowLocationInfo(levelID, new int[] {(int)BuffLibrary.Buffs.Coin, (int)BuffLibrary.Buffs.Gold_Horseshoe, (int)BuffLibrary.Buffs.Heart, (int)BuffLibrary.Buffs.Pepper});
 			});
 		}else
 		{
@@ -127,7 +126,7 @@ public class LocationButton : MonoBehaviour {
 			{
 				SetCallback(() =>
 				{
-					WindowsDelegate.instance.ShowLocationLockInfo(levelID);
+					WindowsDelegate.instance.ShowLocationLockInfo(levelID, image.sprite);
 				});
 			} else
 			{
