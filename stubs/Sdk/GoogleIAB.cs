@@ -43,7 +43,7 @@ public static class GoogleIAB
 
 	public static void purchaseProduct(string sku)
 	{
-		Debug.Log("GoogleIAB: purchaseProduct " + sku + (TestPays ? " (paid by the test)" : " (cancelled, unpaid)"));
+		Debug.Log("GoogleIAB: purchaseProduct " + sku);
 		if (owned.ContainsKey(sku))
 			GoogleIABManager.Later(() => GoogleIABManager.purchaseFailedEvent?.Invoke("Unable to buy item (response: 7:Item Already Owned)", 7));
 		else if (!TestPays)
