@@ -144,7 +144,7 @@ public class LocationButton : MonoBehaviour {
 		{
 			bundleText.text = string.Format("{0}%", 0);
 
-			var targets = Constants.CELL.FindKV(levelID);
+			var targets = Garmerel.Constants.CELL.FindKV(levelID);
 			foreach(var entry in targets)
 			{
 				if (entry.Value[entry.Value.Length - 1] != '_')
