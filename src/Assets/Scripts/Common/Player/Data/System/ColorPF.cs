@@ -8,7 +8,7 @@ namespace Garmerel.Extension {
 		/// </summary>
 		/// <returns>The HE.</returns>
 		/// <param name="color">Color.</param>
-		public static string ToHex(Color color)
+		public static string ToHex(this Color color)
 		{
 			Color32 color32 = color;
 			string hex = "#" + color32.r.ToString ("X2") + color32.g.ToString ("X2") + color32.b.ToString ("X2");

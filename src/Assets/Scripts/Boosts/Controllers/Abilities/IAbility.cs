@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IAbility {
+    float Duration { get; set; }
+    SpriteRenderer Renderer { get; set; }
+    void Activate();
+}

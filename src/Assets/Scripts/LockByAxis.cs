@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct LockByAxis
+{
+    public bool X;
+    public bool Y;
+    public bool Z;
+}

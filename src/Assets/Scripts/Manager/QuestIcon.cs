@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class QuestIcon
+{
+    public string questType;
+    public Sprite sprite;
+}

@@ -1,0 +1,4 @@
+public interface IVisible
+{
+    void OnBecameInvisible();
+}
