@@ -67,7 +67,7 @@ namespace UnityEngine
 		}
 
 		// After FixedUpdate: non-kinematic bodies move by velocity; then trigger enter / stay / exit for each pair where
-		// one is a trigger and one has a body, sent to the behaviours of both objects.
+		// one is a trigger and one has a body (not both kinematic), sent to the behaviours of both objects.
 		internal static void Step()
 		{
 			float dt = Time.deltaTime;
@@ -84,6 +84,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					if (bodies[i] == null && bodies[j] == null || bodies[i] == bodies[j]) continue;
+					if (bodies[i] != null && bodies[j] != null && bodies[i].isKinematic && bodies[j].isKinematic) continue;   // as Unity: kinematic pairs never touch
 					if (!all[i].isTrigger && !all[j].isTrigger) continue;
 					if (all[i].bounds.Intersects(all[j].bounds)) now.Add(Tuple.Create(all[i], all[j]));
 				}
