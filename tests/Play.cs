@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using BaRunner.Host;
 using Xunit;
 
@@ -19,7 +22,31 @@ namespace BaRunner.Tests
 		{
 			Data = data ?? Path.Combine(Path.GetTempPath(), "barunner-" + Guid.NewGuid().ToString("N"));
 			Console.SetOut(log);
+			FreshProcess();
 			Host = new GameHost(Data);
+		}
+
+		static Dictionary<FieldInfo, object> statics;
+
+		/// <summary>The game's static state as a new process has it (the engine's own is reset by the host).</summary>
+		static void FreshProcess()
+		{
+			const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			if (statics == null)
+			{
+				statics = typeof(UserData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+					.SelectMany(t => t.GetFields(BindingFlags.Static | all)).Where(f => !f.IsLiteral && !f.IsInitOnly)
+					.ToDictionary(f => f, f => f.GetValue(null));
+			}
+			foreach (var field in statics)
+			{
+				field.Key.SetValue(null, field.Value);
+			}
+			var user = Activator.CreateInstance(typeof(UserData), true);
+			foreach (var field in typeof(UserData).GetFields(BindingFlags.Instance | all))
+			{
+				field.SetValue(UserData.instance, field.GetValue(user));
+			}
 		}
 
 		/// <summary>Runs the commands and gives what the game printed meanwhile.</summary>
