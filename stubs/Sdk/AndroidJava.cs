@@ -20,15 +20,15 @@ namespace UnityEngine
 		public T Call<T>(string methodName, params object[] args) { return Invoke<T>(methodName, args); }
 		public void CallStatic(string methodName, params object[] args) { Invoke<object>(methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return Invoke<T>(methodName, args); }
-		public T GetStatic<T>(string fieldName) { return Invoke<T>(fieldName, new object[0]); }
+		public T GetStatic<T>(string fieldName) { return Invoke<T>(fieldName, null); }
 
 		public void Dispose() { }
 		public override string ToString() { return name; }
 
 		T Invoke<T>(string member, object[] args)
 		{
-			Debug.Log("Android: " + name + "." + member + "(" + string.Join(", ", args.Select(a => a is string ? "\"" + a + "\"" : a)) + ")");
-			foreach (var runnable in args.OfType<AndroidJavaRunnable>()) runnable();
+			Debug.Log("Android: " + name + "." + member + (args == null ? "" : "(" + string.Join(", ", args.Select(a => a is string ? "\"" + a + "\"" : a)) + ")"));
+			foreach (var runnable in (args ?? new object[0]).OfType<AndroidJavaRunnable>()) runnable();
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(name + "." + member);
 			if (typeof(T) == typeof(string)) return (T)(object)"";
 			return default(T);

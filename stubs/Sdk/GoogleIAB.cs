@@ -25,7 +25,8 @@ public static class GoogleIAB
 	// Set only by a test's own call; nothing in the game or the host sets it.
 	public static bool TestPays;
 
-	static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
+	static Dictionary<string, GooglePurchase> bought;   // made on first use: a reset of the statics empties it
+	static Dictionary<string, GooglePurchase> owned { get { return bought ?? (bought = new Dictionary<string, GooglePurchase>()); } }
 
 	public static void init(string publicKey)
 	{
@@ -80,7 +81,7 @@ public class GoogleIABManager : MonoBehaviour
 	public static Action<string> consumePurchaseFailedEvent;
 
 	static GoogleIABManager instance;
-	static readonly Queue<Action> answers = new Queue<Action>();
+	readonly Queue<Action> answers = new Queue<Action>();
 
 	internal static void Later(Action answer)
 	{
@@ -90,7 +91,7 @@ public class GoogleIABManager : MonoBehaviour
 			DontDestroyOnLoad(go);
 			instance = go.AddComponent<GoogleIABManager>();
 		}
-		answers.Enqueue(answer);
+		instance.answers.Enqueue(answer);
 	}
 
 	void Update()

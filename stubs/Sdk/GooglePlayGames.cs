@@ -42,9 +42,9 @@ namespace UnityEngine
 			}
 		}
 
-		static readonly ILocalUser user = new LocalUser();
+		static ILocalUser user;   // made on first use: a reset of the statics signs the user out
 
-		public static ILocalUser localUser { get { return user; } }
+		public static ILocalUser localUser { get { return user ?? (user = new LocalUser()); } }
 
 		public static void ShowLeaderboardUI() { Debug.Log("Google Play Games: leaderboard shown"); }
 

@@ -15,7 +15,7 @@ public static class VKSDK
 	public static bool isInit;
 	static bool logged;
 	static int requests;
-	static readonly HashSet<string> groups = new HashSet<string>();
+	static HashSet<string> joined;   // made on first use: a reset of the statics empties it
 
 	public static event Action<ResponseStatus> onLoginDone;
 	public static event Action<JToken> onGetMeDone;
@@ -87,8 +87,9 @@ public static class VKSDK
 		int at = Array.IndexOf(args, "group_id");
 		string group = at >= 0 && at + 1 < args.Length ? args[at + 1] : "";
 		JToken response = 1;
-		if (method == "groups.join") groups.Add(group);
-		if (method == "groups.isMember") response = new JObject { { "member", groups.Contains(group) ? 1 : 0 } };
+		joined = joined ?? new HashSet<string>();
+		if (method == "groups.join") joined.Add(group);
+		if (method == "groups.isMember") response = new JObject { { "member", joined.Contains(group) ? 1 : 0 } };
 		if (onRequestDone != null) onRequestDone(new JObject { { "response", response } }.ToString());
 	}
 
