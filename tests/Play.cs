@@ -28,13 +28,15 @@ namespace BaRunner.Tests
 
 		static Dictionary<FieldInfo, object> statics;
 
-		/// <summary>The game's static state as a new process has it (the engine's own is reset by the host).</summary>
+		/// <summary>The game's and the SDK stand-ins' static state as a new process has it (the engine's own is reset by the host).</summary>
 		static void FreshProcess()
 		{
 			const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 			if (statics == null)
 			{
-				statics = typeof(UserData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				var sdks = new[] { typeof(FB), typeof(VKSDK), typeof(GoogleIAB), typeof(GoogleIABManager), typeof(UnityEngine.Social),
+					typeof(UnityEngine.Advertisements.Advertisement), typeof(ObjectPool) };
+				statics = typeof(UserData).Assembly.GetTypes().Concat(sdks).Where(t => !t.ContainsGenericParameters)
 					.SelectMany(t => t.GetFields(BindingFlags.Static | all)).Where(f => !f.IsLiteral && !f.IsInitOnly)
 					.ToDictionary(f => f, f => f.GetValue(null));
 			}
