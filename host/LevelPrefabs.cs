@@ -229,9 +229,22 @@ namespace BaRunner.Host
 			var timer = ((Animator)Wiring.Get(window, "timerAnimator")).gameObject;
 			timer.AddComponent<DefaultState>().state = "SaveTimer";
 			timer.AddComponent<Image>();
+			timer.AddComponent<TimerClip>();
 			Wiring.Object("Text", timer.transform, typeof(Text));
 			timer.AddComponent<TimerFilled>().saveWindow = window;
 			return go;
+		}
+	}
+
+	/// <summary>The save window's timer clip: the Image empties over its ten seconds (TimerFilled shows what is left).</summary>
+	public class TimerClip : MonoBehaviour
+	{
+		float elapsed;
+
+		void Update()
+		{
+			elapsed += Time.deltaTime;
+			GetComponent<Image>().fillAmount = 1 - elapsed / 10;
 		}
 	}
 }
