@@ -147,6 +147,8 @@ namespace BaRunner.Host
 			// Blank effects: the smoke that removes itself.
 			bot.dropEffectPrefab = Engine.Prefab("FX/smoke");
 			bot.shadow = Wiring.Make("shadow", go.transform);
+			// The bots' own Awake hides Obstacle's, which reads the cell library: the prefab held the properties.
+			bot.properties = CellLibrary.instance.GetItem(id).obstacleProperty;
 			go.AddComponent<BotVisibility>();
 			return go;
 		}
@@ -207,7 +209,8 @@ namespace BaRunner.Host
 			var animator = go.AddComponent<Animator>();
 			var alpha = go.AddComponent<Alpha>();
 			Wiring.Set(alpha, "spriteRenderer", go.AddComponent<SpriteRenderer>());
-			Wiring.Set(alpha, "fadeOutCurve", Level.Curve(0, 0, 0.5f, 1));
+			// A fade out from opaque: the blinking before a boost ends fades it out again and again.
+			Wiring.Set(alpha, "fadeOutCurve", Level.Curve(0, 1, 0.5f, 0));
 			return animator;
 		}
 

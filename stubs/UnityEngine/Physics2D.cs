@@ -66,17 +66,16 @@ namespace UnityEngine
 			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
 		}
 
-		// After FixedUpdate: non-kinematic bodies move by velocity; then trigger enter / stay / exit for each pair where
+		// After FixedUpdate: bodies move by velocity (a kinematic one too, as Box2D moves it: the bots run so); then trigger enter / stay / exit for each pair where
 		// one is a trigger and one has a body (not both kinematic), sent to the behaviours of both objects.
 		internal static void Step()
 		{
 			float dt = Time.deltaTime;
 			foreach (var rb in Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
-				if (!rb.isKinematic)
-				{
-					rb.position += rb.velocity * dt;
-					if (rb.angularVelocity != 0) rb.rotation += rb.angularVelocity * dt;
-				}
+			{
+				rb.position += rb.velocity * dt;
+				if (rb.angularVelocity != 0) rb.rotation += rb.angularVelocity * dt;
+			}
 			var all = Colliders();
 			var now = new HashSet<Tuple<Collider2D, Collider2D>>();
 			var bodies = all.Select(c => c.body).ToList();

@@ -732,7 +732,7 @@ public class LevelController : MonoBehaviour
         {
             isSegmentShuffled = false;
             Debug.Log("GENERATE NEXT DIFFICULTY");
-            if (segmentSequence.Count > 2)
+            if (segmentSequence.Count > 1)
             {
                 segmentSequence.RemoveAt(0);
                 currentDifficulty.RemoveAt(0);
