@@ -20,11 +20,12 @@ namespace UnityEngine
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value ?? "")))); } }
 	}
 
-	// file:// or a plain path is read at once; http(s) goes through a shared HttpClient (the http_proxy setting reaches it).
+	// file:// or a plain path is read at once; http(s) goes through an HttpClient of its own, so the proxy setting of the
+	// moment reaches it (http_proxy / https_proxy, or HttpClient.DefaultProxy set in-process).
 	// The request runs in the background; isDone waits for its answer, so a run does not depend on the wall clock.
 	public sealed class WWW : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+		readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		Task task;
 		byte[] m_Bytes = new byte[0];
