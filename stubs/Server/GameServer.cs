@@ -33,15 +33,15 @@ namespace BaRunner.Server
 		public readonly Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
 		/// <summary>The mobile.log rows received, and the billing.callback purchases.</summary>
 		public readonly JArray Log = new JArray(), Purchases = new JArray();
-		/// <summary>When set ({host, pid}), a game-server request on another pid is answered with this redirect.</summary>
-		public JObject Redirect;
+		/// <summary>Where a game-server request that reaches "host/pid" is sent instead: { "host/pid": { host, pid } }.</summary>
+		public JObject Redirects;
 
 		/// <summary>Port 0 takes a free one. library: a folder with library.json and locale_ru.json, served as version
-		/// libraryVersion; offers: { news: [...], gifts: [...], tasks: {...}, redirect: {...} }, each optional.</summary>
+		/// libraryVersion; offers: { news: [...], gifts: [...], tasks: {...}, redirects: {...} }, each optional.</summary>
 		public GameServer(int port, string library, int libraryVersion, JObject offers)
 		{
 			this.offers = offers ?? new JObject();
-			Redirect = (JObject)this.offers["redirect"];
+			Redirects = (JObject)this.offers["redirects"];
 			var json = JObject.Parse(File.ReadAllText(Path.Combine(library, "library.json")));
 			var root = new Uri((string)json["control"]["client"]["staticURL"]);
 			libraryUrl = root.Host + root.AbsolutePath + "Library_and_" + libraryVersion + ".unity3d";
@@ -179,9 +179,9 @@ namespace BaRunner.Server
 			var form = body.Split('&').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2)
 				.ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p[1]));
 			string pid = parts.Length > 2 ? parts[1] : string.Empty;
-			if (Redirect != null && pid != (string)Redirect["pid"])
+			if (Redirects != null && Redirects[url.Host + "/" + pid] != null)
 			{
-				return Encoding.UTF8.GetBytes(new JObject { { "redirect", Redirect } }.ToString());
+				return Encoding.UTF8.GetBytes(new JObject { { "redirect", Redirects[url.Host + "/" + pid] } }.ToString());
 			}
 			var response = Method(parts[parts.Length - 1], parts[0].Substring("barunner-".Length), form);
 			if (response == null)
