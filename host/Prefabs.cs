@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Garmerel.UI;
 using UnityEngine;
@@ -56,8 +57,8 @@ namespace BaRunner.Host
 			Engine.AddAnimationEvent("LoadScene", 0.5f, "LoadStartScene");
 			Engine.AddAnimationEvent("LoadingDone", 0.5f, "Perform");
 			Engine.AddAnimationEvent("Show", 0.3f, "NotifyOnShowAnimationComplete");
-			Engine.AddAnimationEvent("HidePanel", 0.3f, "DestroyPanel");
-			Engine.AddAnimationEvent("HidePanel", 0.3f, "DestroyIt");
+			Engine.AddAnimationEvent("HidePanel", 0.3f, "DestroyPanel"); // every panel's hide clip calls its DestroyPanel (which calls DestroyIt)
+			Engine.AddAnimationEvent("Timer", 10f, "DismissOnTimer"); // SaveWindow's 10-second countdown (TimerFilled shows fill * 10)
 		}
 
 		/// <summary>A window, panel or popup: the view's component on a root with an Animator whose default state shows it.</summary>
@@ -67,8 +68,219 @@ namespace BaRunner.Host
 			go.AddComponent<RectTransform>();
 			go.AddComponent<Animator>();
 			go.AddComponent<DefaultState>().state = "Show";
-			Wiring.Add(go, type);
+			var view = go.AddComponent(type);
+			Func<GameObject> item;
+			if (items.TryGetValue(path, out item))
+			{
+				var prefab = item();
+				Wiring.Set(view, "itemPrefab", prefab);
+				if (view is LocationsPanel)
+				{
+					Wiring.Set(view, "buttonObject", prefab);
+				}
+			}
+			Wiring.Wire(view);
+			Action<Component> dress;
+			if (dresses.TryGetValue(path, out dress))
+			{
+				dress(view);
+			}
+			Rects(go);
 			return go;
+		}
+
+		/// <summary>The list item prefab each panel or window instantiates into its grid (its CreateItem callers).</summary>
+		static readonly Dictionary<string, Func<GameObject>> items = new Dictionary<string, Func<GameObject>>
+		{
+			{ "Windows/questsWindow", QuestItem }, { "Panels/quests", QuestItem },
+			{ "Panels/locations", () =>
+				{
+					var location = Item("location", typeof(Button), typeof(LocationButton));
+					var c = location.GetComponent<LocationButton>();
+					Under(c, Field(c, "countObject"), "countToPass");
+					Field(c, "bundlePanel").AddComponent<Animator>();
+					Under(c, Field(c, "bundlePanel"), "bundleText").SetActive(false); // shown while the location's bundle is to download
+					return location;
+				} },
+			{ "Panels/boostsPanel", () => Item("boost", typeof(Button), typeof(Animator), typeof(BoostShopItem)) },
+			{ "Panels/skillsPanel", () => Item("buff", typeof(Button), typeof(Animator), typeof(BuffShopItem)) },
+			{ "Panels/appearancesPanel", () =>
+				{
+					var skin = Item("skin", typeof(Button), typeof(Animator), typeof(SkinShopItem));
+					var c = skin.GetComponent<SkinShopItem>();
+					Field(c, "bundlePanel").AddComponent<Animator>();
+					Field(c, "bundlePanel").SetActive(false); // shown while the skin's bundle is to download
+					Wiring.Object("PriceIcon", Field(c, "buyButton").transform).SetActive(false);
+					Field(c, "checkbox").SetActive(false); // shown once the skin is owned
+					return skin;
+				} },
+			{ "Panels/bankCoins", () => Bank(typeof(BankCoinItem)) }, { "Panels/bankMoneys", () => Bank(typeof(BankBucksItem)) },
+			{ "Panels/topFriends", () =>
+				{
+					var top = Item("top", typeof(TopListItem));
+					var c = top.GetComponent<TopListItem>();
+					Wiring.Set(c, "placeSprites", new List<Sprite>(Sprites("Icons/place", 3)));
+					Wiring.Set(c, "frameSprites", new List<Sprite>(Sprites("Icons/frame", 4)));
+					Field(c, "youLabel").SetActive(false);
+					return top;
+				} },
+		};
+
+		/// <summary>What a view's prefab held beyond its wired references: groups the code reaches through a field's parent,
+		/// arrays, objects that start hidden until the code shows them.</summary>
+		static readonly Dictionary<string, Action<Component>> dresses = new Dictionary<string, Action<Component>>
+		{
+			{ "Windows/settings", c =>
+				{
+					Wiring.Object("Image", Field(c, "musicBtn").transform, typeof(Image));
+					Wiring.Object("Image", Field(c, "soundBtn").transform, typeof(Image));
+					Wiring.Set(c, "flagSprites", Sprites("Flags/flag", LocalizationLibrary.AVAILABLE_LANGUAGES.Count));
+					Group(c, "profile", "name", "avatar", "logoutBtn");
+				} },
+			{ "Windows/guide", c => Wiring.Set(c, "sprites", new List<Sprite>(Sprites("Help/page", 4))) }, // helpWindowText1..4
+			{ "Windows/rate", c =>
+				{
+					var stars = new RateStarButton[5];
+					var full = new GameObject[5];
+					for (int i = 0; i < 5; i++)
+					{
+						stars[i] = (RateStarButton)Wiring.Object("star" + (i + 1), c.transform, typeof(Button), typeof(RateStarButton)).GetComponent(typeof(RateStarButton));
+						Wiring.Set(stars[i], "starsNumber", i + 1); // the star's count, its inspector number
+						full[i] = Wiring.Object("fullStar" + (i + 1), c.transform);
+					}
+					Wiring.Set(c, "starButtons", stars);
+					Wiring.Set(c, "fullStars", full);
+				} },
+			{ "Windows/locationInfo", c =>
+				{
+					var buffs = new[] { "coin", "pepper", "heart", "goldHorseshoe" };
+					foreach (var name in buffs)
+					{
+						var toggle = Field(c, name).transform;
+						toggle.SetParent(Field(c, "buffsPanel").transform, false);
+						Wiring.Object("Text", Wiring.Object("Description", toggle).transform, typeof(Text));
+						Wiring.Object("Text", toggle, typeof(Text));
+						Wiring.Object("PlusBtn", toggle);
+						Wiring.Object("Background", toggle);
+					}
+					Wiring.Set(c, "hintGOs", buffs.Select(b => Field(c, b)).ToArray()); // the buff toggles answer through the hint list
+					foreach (var hidden in new[] { "socialBtn", "topBtn", "buffsBtn", "topFriendsPanel" })
+					{
+						Field(c, hidden).SetActive(false);
+					}
+				} },
+			{ "Windows/questsWindow", c =>
+				{
+					Group(c, "takeText", "awardText").AddComponent<Text>();
+					Field(c, "takeButton").SetActive(false); // shown when every daily quest is done
+				} },
+			{ "Panels/quests", c => Group(c, "award", "awardCount") },
+			{ "Windows/socialWindow", c =>
+				{
+					var conditions = new List<SocialConditionItem>();
+					foreach (var button in new[] { "inviteBtn", "groupBtn", "rateBtn" })
+					{
+						var item = Group(c, button.Replace("Btn", ""), button);
+						item.transform.SetParent(Field(c, "conditionsGrid").transform, false);
+						var condition = Wiring.Add<SocialConditionItem>(item);
+						Wiring.Set(condition, "conditionBtn", Field(c, button));
+						conditions.Add(condition);
+					}
+					Wiring.Set(c, "condtitons", conditions.ToArray());
+					Group(c, "award", "awardCountText");
+					Group(c, "take", "takeBtn").SetActive(false);
+					Group(c, "auth", "authBtn").SetActive(false);
+				} },
+			{ "Windows/savePanel", c =>
+				{
+					var timer = Field(c, "timerAnimator");
+					timer.AddComponent<Image>();
+					Wiring.Object("Text", timer.transform, typeof(Text));
+					var filled = Wiring.Add<Garmerel.Components.Animation.TimerFilled>(timer);
+					filled.saveWindow = (SaveWindow)c;
+					timer.AddComponent<DefaultState>().state = "Timer";
+				} },
+			{ "Panels/skillsPanel", c =>
+				{
+					c.gameObject.AddComponent<Image>().enabled = false; // its background, shown in LevelScene
+					Field(c, "backBtn").SetActive(false);
+				} },
+			{ "Panels/bankCoins", Bank }, { "Panels/bankMoneys", Bank },
+			{ "Panels/topFriends", c =>
+				{
+					Field(c, "scroll").SetActive(false);
+					Field(c, "auth").SetActive(false);
+				} },
+		};
+
+		static GameObject QuestItem()
+		{
+			var quest = Item("quest", typeof(QuestItem));
+			Group(quest.GetComponent<QuestItem>(), "need", "needCount");
+			return quest;
+		}
+
+		static GameObject Bank(Type type)
+		{
+			var bank = Item("bank", type);
+			Wiring.Set(bank.GetComponent(type), "images", Sprites("Bank/item", 5));
+			return bank;
+		}
+
+		static void Bank(Component c)
+		{
+			Field(c, "backBtn").AddComponent<Button>();
+			Field(c, "backBtn").SetActive(false);
+			Field(c, "fade").SetActive(false);
+			if (c is BankCoinsPanel)
+			{
+				Group(c, "social", "socialFreeBtn", "socialAwardCount");
+			}
+		}
+
+		/// <summary>A list item prefab; ItemName numbers each copy so a typed click can pick one (boost2/buyButton).</summary>
+		static GameObject Item(string name, params Type[] components)
+		{
+			var go = Wiring.Object(name, null, components);
+			go.AddComponent<ItemName>();
+			Rects(go);
+			return go;
+		}
+
+		/// <summary>Every object under a canvas has a RectTransform (grids and texts are sized and placed through it).</summary>
+		static void Rects(GameObject go)
+		{
+			go.AddComponent<RectTransform>();
+			foreach (Transform child in go.transform)
+			{
+				Rects(child.gameObject);
+			}
+		}
+
+		static GameObject Field(Component c, string field)
+		{
+			var value = Wiring.Get(c, field);
+			return value as GameObject ?? ((Component)value).gameObject;
+		}
+
+		/// <summary>Puts the objects of those fields under a new child: the code reaches the group through a field's parent.</summary>
+		static GameObject Group(Component c, string name, params string[] fields)
+		{
+			return Under(c, Wiring.Make(name, c.transform), fields);
+		}
+
+		static GameObject Under(Component c, GameObject group, params string[] fields)
+		{
+			foreach (var f in fields)
+			{
+				Field(c, f).transform.SetParent(group.transform, false);
+			}
+			return group;
+		}
+
+		static Sprite[] Sprites(string path, int count)
+		{
+			return Enumerable.Range(1, count).Select(i => Resources.Load<Sprite>(path + i)).ToArray();
 		}
 
 		/// <summary>A prefab table (WindowPrefabs, PanelPrefabs, PopupPrefabs): each field points at the prefab of that name.</summary>
@@ -80,6 +292,20 @@ namespace BaRunner.Host
 				f.SetValue(table, Engine.Prefab(folder + "/" + f.Name).transform);
 			}
 			return table;
+		}
+	}
+
+	/// <summary>A list item's copy named after its place in the list (boost1, boost2, ...), as the art told them apart.</summary>
+	public class ItemName : MonoBehaviour
+	{
+		void Start()
+		{
+			int place = 1;
+			while (transform.parent.GetChild(place - 1) != transform)
+			{
+				place++;
+			}
+			name = name.Replace("(Clone)", "") + place;
 		}
 	}
 

@@ -31,6 +31,9 @@ namespace BaRunner.Host
 			main.GetComponent<TutorialData>().circleSizes = new[] { new Vector2(200, 200), new Vector2(300, 300) };
 			Wiring.Set(main.GetComponent<AudioManager>(), "audioObject", Engine.Prefab("Audio/AudioObject"));
 			Wiring.Set(main.GetComponent<AudioManager>(), "clips", Clips());
+			main.GetComponent<QuestManager>().icons = typeof(QuestLibItem).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(QuestLibItem)))
+				.Select(t => new QuestIcon { questType = t.ToString(), sprite = Resources.Load<Sprite>("Icons/Quests/" + t.Name) }).ToList();
+			main.GetComponent<BankManager>().icons = new[] { Resources.Load<Sprite>("Icons/coins"), Resources.Load<Sprite>("Icons/moneys") };
 
 			var canvas = Canvas();
 			var load = Wiring.Add<LoadScene>(Wiring.Make("LoadScene", canvas));
@@ -39,13 +42,21 @@ namespace BaRunner.Host
 
 		static void BuildStartScene()
 		{
+			Camera();
 			Wiring.Add<StartUI>(Wiring.Make("StartUI", Canvas()));
 		}
 
 		static void BuildMainMenuScene()
 		{
+			Camera();
 			var canvas = Canvas();
-			Wiring.Add<MenuUI>(Wiring.Make("MenuUI", canvas));
+			var menu = Wiring.Add<MenuUI>(Wiring.Make("MenuUI", canvas));
+			foreach (var name in new[] { "questsBtn", "shopBtn", "topListBtn", "boostsBtn", "appearanceBtn", "skillsBtn" })
+			{
+				var button = ((Button)Wiring.Get(menu, name)).gameObject; // the bottom panel's grass buttons
+				button.AddComponent<Animator>();
+				button.AddComponent<MenuButton>();
+			}
 		}
 
 		/// <summary>The "Canvas" of every scene that opens UI, with the window, panel and popup delegates and their prefab tables.</summary>
@@ -61,6 +72,12 @@ namespace BaRunner.Host
 			Wiring.Add<PopupDelegate>(canvas);
 			Wiring.Make("ScrollablePanelParent", canvas.transform);
 			return canvas.transform;
+		}
+
+		/// <summary>The menu scene's camera (AudioManager places its sounds at Camera.main).</summary>
+		static void Camera()
+		{
+			Wiring.Object("Main Camera", null, typeof(Camera)).tag = "MainCamera";
 		}
 
 		/// <summary>AudioManager's clip table: a blank clip named after each AudioClips value.</summary>

@@ -311,7 +311,7 @@ public class LocationInfoWindow : Window
 		int value = UserData.instance.buffs.GetCount(buffID);
 
 		go.SetActive(true);
-		go.transform.FindChild("Description").FindChild("Text").GetComponent<Text>().text = BuffLibrary.instance.GetItem(buffID).description;
+		go.transform.FindChild("Description").FindChild("Text").GetComponent<Text>().text = LocaleManager.instance.GetItem(BuffLibrary.instance.GetItem(buffID).description);
 		go.gameObject.transform.FindChild("Text").GetComponent<Text>().text = value > 0 ? value.ToString() : string.Empty;
 		go.gameObject.transform.FindChild("PlusBtn").gameObject.SetActive(value <= 0);
 		go.gameObject.transform.FindChild("Background").gameObject.SetActive(value > 0);
