@@ -112,7 +112,7 @@ public class SettingsWindow : Window
 
         this.socialBtn.gameObject.SetActive(!SettingsManager.IsAuthorized);
         this.socialInviteBtn.gameObject.SetActive(SettingsManager.IsAuthorized);
-        this.uidText.text = LocaleManager.instance.GetItem("idText") + " " + UserData.instance.uid.ToString();
+        this.uidText.text = LocaleManager.instance.GetItem("idText") + " " + UserData.instance.uid;
 
 
         currentLanguageIndex = LocalizationLibrary.AVAILABLE_LANGUAGES.IndexOf(SettingsManager.GetLanguage());
