@@ -8,16 +8,20 @@ namespace BaRunner.Tests
 	/// <summary>Issue 4: the start screen and the main menu, offline, pressed with typed commands.</summary>
 	public class MenuTests
 	{
-		/// <summary>A new game on a fresh data folder. UserData is a static singleton that outlives a Play in this process:
-		/// its fields go back to a new UserData's, as in a new process.</summary>
-		static Play Fresh()
+		/// <summary>A new game process on a fresh data folder (or that one). UserData and SettingsManager's caches are statics
+		/// that outlive a Play in this process: they go back to their first values, as in a new process.</summary>
+		static Play Fresh(string data = null)
 		{
 			var fresh = System.Activator.CreateInstance(typeof(UserData), true);
 			foreach (var f in typeof(UserData).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 			{
 				f.SetValue(UserData.instance, f.GetValue(fresh));
 			}
-			return new Play();
+			foreach (var f in typeof(SettingsManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
+			{
+				f.SetValue(null, f.FieldType == typeof(int) ? (object)(-1) : string.Empty); // its caches of the settings file
+			}
+			return new Play(data);
 		}
 
 		/// <summary>Boots to the main menu and closes the daily quests window it opens first.</summary>
@@ -64,6 +68,95 @@ namespace BaRunner.Tests
 				p.Do(shown.StartsWith("panel") ? "click backBtn" : "click closeBtn", "wait 1");
 				Assert.Contains("panel: LocationsPanel", GameHost.Screen());
 				Assert.Contains("windows: \n", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void BoostUpgradeSpendsCoinsUpToTheCap()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				UserData.instance.money.AddCount(Currency.Coins, 150);
+				p.Do("click shopBtn", "wait 1", "click boost2/buyButton", "wait 1");
+				Assert.Equal(50, Coins);
+				Assert.Equal(1, UserData.instance.boosts.GetCurrentLevel(4));
+				Assert.Contains("priceText \"200\"", GameHost.Screen());
+
+				p.Do("click boost2/buyButton", "wait 1"); // 200 wanted, 50 held: the coin bank, offline its alert
+				Assert.Equal(50, Coins);
+				Assert.Equal(1, UserData.instance.boosts.GetCurrentLevel(4));
+				Assert.Contains("\"No connection\"", GameHost.Screen());
+
+				p.Do("click closeBtn", "wait 1", "click boostsBtn", "wait 1");
+				UserData.instance.boosts.Upgrade(4, 8);
+				UserData.instance.money.AddCount(Currency.Coins, 1000);
+				p.Do("click backBtn", "wait 1", "click boostsBtn", "wait 1", "click boost2/buyButton", "wait 1");
+				Assert.Equal(10, UserData.instance.boosts.GetCurrentLevel(4));
+				Assert.Equal(50, Coins);
+				Assert.DoesNotContain("click: no", p.Do("click boost1/buyButton"));
+				Assert.Contains("click: no", p.Do("click boost2/buyButton"));
+			}
+		}
+
+		[Fact]
+		public void BuffPurchaseSpendsMoneysAndAddsOne()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				UserData.instance.money.AddCount(Currency.Moneys, 3);
+				p.Do("click skillsBtn", "wait 1", "click buff1/buyButton", "wait 1");
+				Assert.Equal(1, Moneys);
+				Assert.Equal(1, UserData.instance.buffs.GetCount(1));
+				p.Do("click buff1/buyButton", "wait 1");
+				Assert.Equal(1, Moneys);
+				Assert.Equal(1, UserData.instance.buffs.GetCount(1));
+			}
+		}
+
+		[Fact]
+		public void QuestsChangeCostsTheirPriceAndFinishedOnesPay()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				int count = QuestManager.instance.currentDailyQuests.Count;
+				int price = Controls.instance.questChangePrices[count - 1];
+				UserData.instance.money.AddCount(Currency.Moneys, price);
+				p.Do("click questsBtn", "wait 1", "click changeButton", "wait 1");
+				Assert.Equal(0, Moneys);
+				p.Do("click changeButton", "wait 1"); // nothing left: the money bank, offline its alert
+				Assert.Contains("\"No connection\"", GameHost.Screen());
+
+				int award = QuestManager.instance.currentDailyQuests.Sum(q => q.bQuest.drop.count);
+				QuestManager.instance.currentDailyQuests.ForEach(q => q.isCompleted = true);
+				p.Do("click closeBtn", "wait 1", "click questsBtn", "wait 1", "click takeButton", "wait 1");
+				Assert.Equal(award, Moneys);
+				Assert.Empty(QuestManager.instance.currentDailyQuests);
+			}
+		}
+
+		[Fact]
+		public void DailyQuestsWindowShowsOnceAndPaysFinishedQuests()
+		{
+			int award;
+			string data;
+			using (var p = Fresh())
+			{
+				Menu(p);
+				award = QuestManager.instance.currentDailyQuests.Sum(q => q.bQuest.drop.count);
+				QuestManager.instance.currentDailyQuests.ForEach(q => q.isCompleted = true);
+				p.Do("click settingsBtn", "wait 1", "click nextLangBtn", "click langApplyBtn", "wait 3"); // the menu again, the same day
+				Assert.DoesNotContain("QuestsWindow", GameHost.Screen());
+				p.Do("quit");
+				data = p.Data;
+			}
+			using (var p = Fresh(data))
+			{
+				p.Do("wait 5", "click playBtn", "wait 3", "click takeButton", "wait 1");
+				Assert.Equal(award, Moneys);
+				Assert.Contains("panel: LocationsPanel", GameHost.Screen());
 			}
 		}
 	}
