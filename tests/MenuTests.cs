@@ -159,5 +159,63 @@ namespace BaRunner.Tests
 				Assert.Contains("panel: LocationsPanel", GameHost.Screen());
 			}
 		}
+
+		[Fact]
+		public void LocationButtonsOpenInfoOrAlerts()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				p.Do("click location1", "wait 1");
+				Assert.Contains("windows: LocationInfoWindow", GameHost.Screen());
+				Assert.Contains("title \"Farm\"", GameHost.Screen());
+				p.Do("click closeBtn", "wait 1", "click location4", "wait 1");
+				Assert.Contains("\"This location is not ready yet.\"", GameHost.Screen());
+				p.Do("click closeBtn", "wait 1");
+				var log = p.Do("click location2", "wait 3"); // not cached: its bundle first; offline the download fails
+				Assert.Contains("LOAD CACHE WARNING", log);
+				Assert.Contains("windows: AlertWindow", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void LocationInfoPicksOwnedBuffsAndPlays()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				p.Do("click location1", "wait 1", "toggle coin", "wait 1"); // none owned: the buff shop
+				Assert.Contains("panel: SkillsPanel", GameHost.Screen());
+				UserData.instance.buffs.AddCount(1, 1);
+				UserData.instance.buffs.AddCount(3, 1);
+				p.Do("click backBtn", "wait 1", "click location1", "wait 1", "toggle coin", "toggle heart", "toggle heart", "click playBtn", "wait 3");
+				Assert.Contains("== scene LevelScene", GameHost.Screen());
+				Assert.Equal(1, LevelController.id);
+				Assert.Equal(new[] { 1 }, LevelController.buffsID);
+			}
+		}
+
+		[Fact]
+		public void LockedLocationBuysWithMoneysOrGoesToTheOneBefore()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				WindowsDelegate.instance.ShowLocationLockInfo(2, null); // what a locked location's button opens once its bundle is cached
+				p.Do("wait 1", "click buyBtn", "wait 1");
+				Assert.Contains("\"No connection\"", GameHost.Screen()); // 30 moneys wanted: the money bank, offline its alert
+				Assert.False(UserData.instance.locations.CheckUnlock(2));
+				p.Do("click closeBtn", "wait 1", "click gotoBtn", "wait 1");
+				Assert.Contains("title \"Farm\"", GameHost.Screen());
+
+				UserData.instance.money.AddCount(Currency.Moneys, 35);
+				p.Do("click closeBtn", "wait 1");
+				WindowsDelegate.instance.ShowLocationLockInfo(2, null);
+				p.Do("wait 1", "click buyBtn", "wait 1");
+				Assert.Equal(5, Moneys);
+				Assert.True(UserData.instance.locations.CheckUnlock(2));
+				Assert.Contains("title \"Mesozoic\"", GameHost.Screen());
+			}
+		}
 	}
 }
