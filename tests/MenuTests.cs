@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using BaRunner.Host;
+using UnityEngine;
 using Xunit;
 
 namespace BaRunner.Tests
@@ -215,6 +216,73 @@ namespace BaRunner.Tests
 				Assert.Equal(5, Moneys);
 				Assert.True(UserData.instance.locations.CheckUnlock(2));
 				Assert.Contains("title \"Mesozoic\"", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void AppearancesChooseAnOwnedSkinAndDownloadBeforeBuying()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				UserData.instance.money.AddCount(Currency.Coins, 5000);
+				var log = p.Do("click appearanceBtn", "wait 1", "click skin2/buyButton", "wait 3"); // an unowned skin downloads first: offline it fails
+				Assert.Contains("LOAD CACHE WARNING", log);
+				Assert.Equal(5000, Coins);
+
+				UserData.instance.skins.AddNewSkin(3);
+				p.Do("click closeBtn", "wait 1", "click backBtn", "wait 1", "click appearanceBtn", "wait 1", "toggle skin2/checkbox", "wait 1");
+				Assert.Equal(3, UserData.instance.skins.GetCurrentSkin());
+				Assert.Contains("checkbox [toggle off]", GameHost.Screen()); // skin1's
+			}
+		}
+
+		[Fact]
+		public void SettingsSwitchSoundHelpLanguageReportAndJump()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				p.Do("click settingsBtn", "wait 1", "click musicBtn", "click soundBtn");
+				Assert.False(SettingsManager.IsMusicEnable());
+				Assert.False(SettingsManager.IsSoundEnable());
+				p.Do("click helpBtn", "wait 1");
+				Assert.Contains("windows: SettingsWindow, GuideWindow", GameHost.Screen());
+				Assert.DoesNotContain("settings(Clone)", GameHost.Screen());
+				p.Do("click nextPageBtn", "click nextPageBtn", "click nextPageBtn", "wait 1");
+				Assert.Contains(LocaleManager.instance.GetItem("helpWindowText4"), GameHost.Screen());
+				Assert.DoesNotContain("nextPageBtn", GameHost.Screen());
+				p.Do("click prevPageBtn", "wait 1");
+				Assert.Contains(LocaleManager.instance.GetItem("helpWindowText3"), GameHost.Screen());
+				p.Do("click closeBtn", "wait 1");
+				Assert.Contains("settings(Clone)", GameHost.Screen());
+
+				Assert.Contains("OpenURL: http://support.example/barunner1", p.Do("click reportErrorBtn"));
+				bool tap = UserData.instance.jumpOnTap;
+				p.Do("click leftControlBtn", "click closeBtn", "wait 1");
+				Assert.NotEqual(tap, UserData.instance.jumpOnTap);
+				Assert.Contains("\"jumpOnTap\":" + (!tap).ToString().ToLower(), PlayerPrefs.GetString(SettingsManager.GetPlatform() + "_" + SettingsManager.GetId()).Replace(" ", ""));
+
+				p.Do("click settingsBtn", "wait 1", "click nextLangBtn", "click langApplyBtn", "wait 3");
+				Assert.Equal("ru", SettingsManager.GetLanguage());
+				Assert.Contains("Мезозой", GameHost.Screen() + p.Do("click closeBtn", "wait 1", "screen"));
+				p.Do("click settingsBtn", "wait 1", "click prevLangBtn", "click langApplyBtn", "wait 3", "click closeBtn", "wait 1");
+				Assert.Contains("\"Mesozoic\"", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void SettingsLogoutConfirmsAndReturnsToTheStartScreen()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				SettingsManager.SetAuthorized(true); // as a sign-in leaves it
+				p.Do("click settingsBtn", "wait 1", "click logoutBtn", "wait 1");
+				Assert.Contains("windows: SettingsWindow, ConfirmWindow", GameHost.Screen());
+				p.Do("click confirmBtn", "wait 3");
+				Assert.Contains("== scene StartScene", GameHost.Screen());
+				Assert.False(SettingsManager.IsAuthorized);
 			}
 		}
 	}
