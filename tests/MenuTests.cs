@@ -285,5 +285,73 @@ namespace BaRunner.Tests
 				Assert.False(SettingsManager.IsAuthorized);
 			}
 		}
+
+		[Fact]
+		public void SocialWindowRatesAndPaysItsAwardOnce()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				SettingsManager.SetAuthorized(true);
+				WindowsDelegate.instance.ShowSocialWindow(); // BankCoinsPanel's free coins button opens it (online)
+				p.Do("wait 1", "click inviteBtn", "wait 1");
+				Assert.Contains("\"No connection\"", GameHost.Screen());
+				p.Do("click closeBtn", "wait 1", "click rateBtn", "wait 1");
+				Assert.Contains("windows: SocialWindow, RateWindow", GameHost.Screen());
+				Assert.Contains("OpenURL: market://details?id=com.garmerel.barunner", p.Do("click rateBtn", "wait 1"));
+				Assert.True(UserData.instance.socialRated);
+				Assert.DoesNotContain("takeBtn", GameHost.Screen());
+
+				UserData.instance.socialInvited = true; // as an invite and a group join leave them (online)
+				UserData.instance.socialGroup = true;
+				p.Do("click closeBtn", "wait 1");
+				WindowsDelegate.instance.ShowSocialWindow();
+				p.Do("wait 1", "click takeBtn", "wait 1");
+				Assert.Equal(Controls.instance.socialAward, Coins);
+				Assert.True(UserData.instance.socialAwardTaken);
+			}
+		}
+
+		[Fact]
+		public void RateWindowRatesLatersOrCancels()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				WindowsDelegate.instance.ShowRate(null); // as ResultWindow opens it after a run
+				p.Do("wait 1", "click laterBtn", "wait 1");
+				Assert.False(UserData.instance.isRated);
+				WindowsDelegate.instance.ShowRate(null);
+				Assert.Contains("OpenURL: " + Controls.instance.supportPage, p.Do("wait 1", "click star3", "click rateBtn", "wait 1"));
+				Assert.True(UserData.instance.isRated);
+				UserData.instance.isRated = false;
+				WindowsDelegate.instance.ShowRate(null);
+				p.Do("wait 1", "click cancelBtn", "wait 1");
+				Assert.True(UserData.instance.isRated);
+				Assert.Contains("windows: \n", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void WindowStackHidesTheOneBelowAndEscapeGoesBackToQuit()
+		{
+			using (var p = Fresh())
+			{
+				Menu(p);
+				p.Do("click questsBtn", "wait 1", "click settingsBtn", "wait 1", "click helpBtn", "wait 1");
+				Assert.Contains("windows: SettingsWindow, GuideWindow", GameHost.Screen());
+				Assert.DoesNotContain("settings(Clone)", GameHost.Screen());
+				Assert.DoesNotContain("quests(Clone)", GameHost.Screen());
+				p.Do("key Escape", "wait 1"); // the panel and the top window go
+				Assert.Contains("windows: SettingsWindow\n", GameHost.Screen());
+				Assert.Contains("settings(Clone)", GameHost.Screen());
+				p.Do("key Escape", "wait 1");
+				Assert.Contains("windows: \npanel: LocationsPanel", GameHost.Screen());
+				p.Do("key Escape", "wait 1");
+				Assert.Contains("\"Quit the game?\"", GameHost.Screen());
+				p.Do("click confirmBtn", "wait 1");
+				Assert.True(Engine.QuitRequested);
+			}
+		}
 	}
 }
