@@ -168,6 +168,11 @@ namespace BaRunner.Host
 			{
 				line += " \"" + text.text.Replace("\n", " ") + "\"";
 			}
+			var image = t.GetComponent<Image>();
+			if (image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name))
+			{
+				line += " (" + image.sprite.name + ")"; // e.g. a price's currency icon
+			}
 			var button = t.GetComponent<Button>();
 			if (button != null)
 			{
