@@ -102,7 +102,12 @@ namespace BaRunner.Host
 					Under(c, Field(c, "bundlePanel"), "bundleText").SetActive(false); // shown while the location's bundle is to download
 					return location;
 				} },
-			{ "Panels/boostsPanel", () => Item("boost", typeof(Button), typeof(Animator), typeof(BoostShopItem)) },
+			{ "Panels/boostsPanel", () =>
+				{
+					var boost = Item("boost", typeof(Button), typeof(Animator), typeof(BoostShopItem));
+					Field(boost.GetComponent<BoostShopItem>(), "completeIcon").SetActive(false); // shown at the last level
+					return boost;
+				} },
 			{ "Panels/skillsPanel", () => Item("buff", typeof(Button), typeof(Animator), typeof(BuffShopItem)) },
 			{ "Panels/appearancesPanel", () =>
 				{
