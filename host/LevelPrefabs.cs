@@ -102,11 +102,8 @@ namespace BaRunner.Host
 				return go;
 			});
 
-			// The drop texts hide a second after they show; the save window's timer runs ten seconds.
+			// The drop texts hide a second after they show.
 			Engine.AddAnimationEvent("DropText", 1, "Perform");
-			Engine.AddAnimationEvent("SaveTimer", 10, "DismissOnTimer");
-			Engine.RegisterPrefab("Level/savePanel", SaveWindow);
-			Engine.RegisterAsset("Windows/savePanel", Engine.Prefab("Level/savePanel"));
 		}
 
 		/// <summary>A cell's root: a blank sprite and a trigger box on a layer.</summary>
@@ -209,30 +206,6 @@ namespace BaRunner.Host
 			Wiring.Set(alpha, "spriteRenderer", go.AddComponent<SpriteRenderer>());
 			Wiring.Set(alpha, "fadeOutCurve", Level.Curve(0, 0, 0.5f, 1));
 			return animator;
-		}
-
-		/// <summary>
-		/// SaveWindow as the other windows (Prefabs), with its choices hidden until CheckButtons shows them, and its timer:
-		/// an Image with TimerFilled and a "Text" child, whose animator's default state ends in DismissOnTimer.
-		/// </summary>
-		static GameObject SaveWindow()
-		{
-			var go = Wiring.Make("savePanel");
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Animator>();
-			go.AddComponent<DefaultState>().state = "Show";
-			var window = Wiring.Add<SaveWindow>(go);
-			foreach (var button in new[] { "forMoneyBtn", "forMoneyWideBtn", "freeBtn", "freeWideBtn", "buffBtn", "buffWideBtn" })
-			{
-				((Button)Wiring.Get(window, button)).gameObject.SetActive(false);
-			}
-			var timer = ((Animator)Wiring.Get(window, "timerAnimator")).gameObject;
-			timer.AddComponent<DefaultState>().state = "SaveTimer";
-			timer.AddComponent<Image>();
-			timer.AddComponent<TimerClip>();
-			Wiring.Object("Text", timer.transform, typeof(Text));
-			timer.AddComponent<TimerFilled>().saveWindow = window;
-			return go;
 		}
 	}
 

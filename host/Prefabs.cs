@@ -198,8 +198,13 @@ namespace BaRunner.Host
 				} },
 			{ "Windows/savePanel", c =>
 				{
+					foreach (var button in new[] { "forMoneyBtn", "forMoneyWideBtn", "freeBtn", "freeWideBtn", "buffBtn", "buffWideBtn" })
+					{
+						Field(c, button).SetActive(false); // CheckButtons shows the right choices
+					}
 					var timer = Field(c, "timerAnimator");
 					timer.AddComponent<Image>();
+					timer.AddComponent<TimerClip>();
 					Wiring.Object("Text", timer.transform, typeof(Text));
 					var filled = Wiring.Add<Garmerel.Components.Animation.TimerFilled>(timer);
 					filled.saveWindow = (SaveWindow)c;

@@ -9,22 +9,6 @@ namespace BaRunner.Tests
 	/// <summary>Issue 4: the start screen and the main menu, offline, pressed with typed commands.</summary>
 	public class MenuTests
 	{
-		/// <summary>A new game process on a fresh data folder (or that one). UserData and SettingsManager's caches are statics
-		/// that outlive a Play in this process: they go back to their first values, as in a new process.</summary>
-		static Play Fresh(string data = null)
-		{
-			var fresh = System.Activator.CreateInstance(typeof(UserData), true);
-			foreach (var f in typeof(UserData).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-			{
-				f.SetValue(UserData.instance, f.GetValue(fresh));
-			}
-			foreach (var f in typeof(SettingsManager).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => !f.IsLiteral))
-			{
-				f.SetValue(null, f.FieldType == typeof(int) ? (object)(-1) : string.Empty); // its caches of the settings file
-			}
-			return new Play(data);
-		}
-
 		/// <summary>Boots to the main menu and closes the daily quests window it opens first.</summary>
 		static string Menu(Play p)
 		{
@@ -37,7 +21,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void StartScreenOpensSettingsAndTheMenu()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				p.Do("wait 5", "click settingsBtn", "wait 1");
 				Assert.Contains("windows: SettingsWindow", GameHost.Screen());
@@ -61,7 +45,7 @@ namespace BaRunner.Tests
 		[InlineData("topListBtn", "\"No connection\"")]
 		public void MenuButtonsOpenTheirScreensAndBackCloses(string button, string shown)
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				p.Do("click " + button, "wait 1");
@@ -75,7 +59,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void BoostUpgradeSpendsCoinsUpToTheCap()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				UserData.instance.money.AddCount(Currency.Coins, 150);
@@ -103,7 +87,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void BuffPurchaseSpendsMoneysAndAddsOne()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				UserData.instance.money.AddCount(Currency.Moneys, 3);
@@ -119,7 +103,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void QuestsChangeCostsTheirPriceAndFinishedOnesPay()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				int count = QuestManager.instance.currentDailyQuests.Count;
@@ -143,7 +127,7 @@ namespace BaRunner.Tests
 		{
 			int award;
 			string data;
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				award = QuestManager.instance.currentDailyQuests.Sum(q => q.bQuest.drop.count);
@@ -153,7 +137,7 @@ namespace BaRunner.Tests
 				p.Do("quit");
 				data = p.Data;
 			}
-			using (var p = Fresh(data))
+			using (var p = new Play(data))
 			{
 				p.Do("wait 5", "click playBtn", "wait 3", "click takeButton", "wait 1");
 				Assert.Equal(award, Moneys);
@@ -164,7 +148,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void LocationButtonsOpenInfoOrAlerts()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				p.Do("click location1", "wait 1");
@@ -182,7 +166,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void LocationInfoPicksOwnedBuffsAndPlays()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				p.Do("click location1", "wait 1", "toggle coin", "wait 1"); // none owned: the buff shop
@@ -199,7 +183,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void LockedLocationBuysWithMoneysOrGoesToTheOneBefore()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				WindowsDelegate.instance.ShowLocationLockInfo(2, null); // what a locked location's button opens once its bundle is cached
@@ -222,7 +206,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void AppearancesChooseAnOwnedSkinAndDownloadBeforeBuying()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				UserData.instance.money.AddCount(Currency.Coins, 5000);
@@ -240,7 +224,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void SettingsSwitchSoundHelpLanguageReportAndJump()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				p.Do("click settingsBtn", "wait 1", "click musicBtn", "click soundBtn");
@@ -274,7 +258,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void SettingsLogoutConfirmsAndReturnsToTheStartScreen()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				SettingsManager.SetAuthorized(true); // as a sign-in leaves it
@@ -289,7 +273,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void SocialWindowRatesAndPaysItsAwardOnce()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				SettingsManager.SetAuthorized(true);
@@ -315,7 +299,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void RateWindowRatesLatersOrCancels()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				WindowsDelegate.instance.ShowRate(null); // as ResultWindow opens it after a run
@@ -335,7 +319,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void WindowStackHidesTheOneBelowAndEscapeGoesBackToQuit()
 		{
-			using (var p = Fresh())
+			using (var p = new Play())
 			{
 				Menu(p);
 				p.Do("click questsBtn", "wait 1", "click settingsBtn", "wait 1", "click helpBtn", "wait 1");
