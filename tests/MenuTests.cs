@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using BaRunner.Host;
 using UnityEngine;
 using Xunit;
