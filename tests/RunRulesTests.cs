@@ -1,0 +1,263 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace BaRunner.Tests
+{
+	/// <summary>
+	/// The rest of a Farm run past its tutorial: the segments 110 (y 0), 120 (y 40), 121 (y 80), 130 (y 120), then the
+	/// hard ones; the player starts in the middle lane (x 0); a cell is 2 units.
+	/// </summary>
+	public class RunRulesTests
+	{
+		static Play Boot(string data = null)
+		{
+			var p = new Play(data);
+			p.Do("wait 5");
+			TutorialManager.Instance.levelTutorialIsComplete = true;
+			QuestManager.instance.GenerateNewLevelQuest();
+			return p;
+		}
+
+		/// <summary>Plays Farm with its tutorial done, as RunTests does, to the end of the countdown.</summary>
+		static void Farm(Play p, params int[] buffs)
+		{
+			SceneManager.instance.ShowLevel(1, buffs);
+			p.Do("wait 5");
+		}
+
+		/// <summary>Runs frames until the game's clock is at t.</summary>
+		static void WaitTo(Play p, float t)
+		{
+			while (Time.time < t)
+			{
+				p.Do("wait 0.02");
+			}
+		}
+
+		static PlayerController Character
+		{
+			get { return Player.Contollers.character; }
+		}
+
+		/// <summary>Runs frames until the player is at y.</summary>
+		static void RunTo(Play p, float y)
+		{
+			while (Character.transform.position.y < y)
+			{
+				p.Do("wait 0.02");
+			}
+		}
+
+		static int Coins
+		{
+			get { return UserData.instance.money.GetCount(PriceLibrary.CURRENCY[0]); }
+		}
+
+		static int Money
+		{
+			get { return UserData.instance.money.GetCount(PriceLibrary.CURRENCY[1]); }
+		}
+
+		/// <summary>The lowest alpha of a boost's sprite over the next half second (below 1: it blinks).</summary>
+		static float Blink(Play p, string boost)
+		{
+			float min = 1;
+			for (int i = 0; i < 30; i++)
+			{
+				p.Do("wait 0.02");
+				min = Mathf.Min(min, Character.GetBoostAnim(boost).GetComponent<SpriteRenderer>().color.a);
+			}
+			return min;
+		}
+
+		/// <summary>Keeps the rocket going (H) up to y, jumping nothing: it smashes what it meets.</summary>
+		static void Rocket(Play p, float y)
+		{
+			while (Character.transform.position.y < y)
+			{
+				if (Character.primaryBoost.currentState != BoostState.Special)
+				{
+					p.Do("key H");
+				}
+				p.Do("wait 0.1");
+			}
+		}
+
+		[Fact]
+		public void Magnet_pulls_side_lane_coins_in_blinks_before_its_end_and_a_bought_level_lengthens_it()
+		{
+			using (var p = Boot())
+			{
+				UserData.instance.boosts.Upgrade((int)BoostType.Magnet);
+				Farm(p);
+				RunTo(p, 40);
+				int coins = Coins;
+				p.Do("key G");
+				float start = Time.time;
+				Assert.Equal(BoostState.WithMagnet, Character.additionalBoost.currentState);
+				Assert.True(Character.GetBoostAnim("magnet").gameObject.activeSelf);
+				RunTo(p, 44.8f);
+				p.Do("key Space");
+				RunTo(p, 60);
+				// Segment 120's seven coins are in the right lane (y 44-56); the player stayed in the middle.
+				Assert.Equal(0, Character.transform.position.x);
+				Assert.True(Coins - coins >= 7, "pulled in: " + (Coins - coins));
+
+				WaitTo(p, start + 3.4f);
+				Assert.Equal(1, Blink(p, "magnet"));
+				WaitTo(p, start + 4.1f);
+				Assert.True(Blink(p, "magnet") < 0.5f);
+				WaitTo(p, start + 5.7f);
+				Assert.Equal(BoostState.WithMagnet, Character.additionalBoost.currentState);
+				WaitTo(p, start + 6.1f);
+				// Level 1: 6 s (level 0: 5 s).
+				Assert.Equal(BoostState.None, Character.additionalBoost.currentState);
+				Assert.False(Character.GetBoostAnim("magnet").gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void Bubble_passes_one_obstacle_and_breaks_on_it()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				RunTo(p, 40);
+				int money = Money;
+				p.Do("key F");
+				Assert.Equal(BoostState.InBubble, Character.primaryBoost.currentState);
+				Assert.True(Character.GetBoostAnim("godMode").gameObject.activeSelf);
+				// Segment 120's jumpable obstacle in the middle lane at y 48: the bubble takes the hit and the obstacle drops money.
+				RunTo(p, 52);
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+				Assert.Equal(BoostState.None, Character.primaryBoost.currentState);
+				Assert.True(Money > money);
+			}
+		}
+
+		[Fact]
+		public void Cabbage_and_the_pepper_fill_stamina_and_full_it_starts_the_rocket_that_smashes_obstacles_for_its_time()
+		{
+			using (var p = Boot())
+			{
+				UserData.instance.buffs.AddCount(2, 1);
+				Farm(p);
+				// Segment 110's cabbage in the middle lane at y 28: a fifth of the skin's bar (barMax 5).
+				RunTo(p, 30);
+				Assert.Equal(0.2f, Player.Data.stamina, 3);
+				Assert.Contains("pepperBtnText \"1\"", p.Do("screen"));
+
+				float start = Time.time;
+				var log = p.Do("click pepperBtn", "wait 0.1");
+				Assert.Contains("START SPECIAL MODE", log);
+				Assert.Equal(0, UserData.instance.buffs.GetCount(2));
+				Assert.Equal(BoostState.Special, Character.primaryBoost.currentState);
+				Assert.True(Character.GetBoostAnim("rocket").gameObject.activeSelf);
+				Assert.InRange(Character.verticalSpeed, Player.Data.maxSpeed + 2.5f, Player.Data.maxSpeed + 3);
+				int money = Money;
+				RunTo(p, 52);
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+				Assert.True(Money > money, "the smashed jumpable obstacle drops money");
+
+				WaitTo(p, start + 4.9f);
+				Assert.Equal(BoostState.Special, Character.primaryBoost.currentState);
+				WaitTo(p, start + 5.1f);
+				Assert.Equal(BoostState.None, Character.primaryBoost.currentState);
+				Assert.Equal(Player.Data.startSpeed, Character.verticalSpeed);
+				Assert.False(Character.GetBoostAnim("rocket").gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void Picked_buffs_are_spent_the_coin_doubles_coins_and_the_horseshoe_lengthens_boosts()
+		{
+			using (var p = Boot())
+			{
+				UserData.instance.buffs.AddCount(1, 1);
+				UserData.instance.buffs.AddCount(5, 1);
+				Farm(p, 1, 5);
+				Assert.Equal(0, UserData.instance.buffs.GetCount(1));
+				Assert.Equal(0, UserData.instance.buffs.GetCount(5));
+				// Segment 110's middle lane coins at y 10.5 to 18.5, past the start gate (y 9) and its drop.
+				RunTo(p, 9);
+				int coins = Coins;
+				RunTo(p, 18);
+				Assert.Equal(10, Coins - coins);
+
+				p.Do("key G");
+				float start = Time.time;
+				RunTo(p, 44.8f);
+				p.Do("key Space");
+				WaitTo(p, start + 9.8f);
+				Assert.Equal(BoostState.WithMagnet, Character.additionalBoost.currentState);
+				WaitTo(p, start + 10.2f);
+				Assert.Equal(BoostState.None, Character.additionalBoost.currentState);
+			}
+		}
+
+		[Fact]
+		public void Obstacles_a_side_hit_returns_to_the_lane_a_breakable_breaks_and_drops_coins_a_jumpable_is_jumped()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				// Segment 110's jumpable obstacle in the left lane at y 20: moving into it from beside it returns the player.
+				RunTo(p, 19.6f);
+				p.Do("swipe left", "wait 0.6");
+				Assert.Equal(0, Character.transform.position.x);
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+
+				// Its breakable obstacle in the right lane at y 32.
+				RunTo(p, 24);
+				p.Do("swipe right");
+				int coins = Coins;
+				RunTo(p, 33);
+				Assert.Equal(2, Character.transform.position.x);
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+				Assert.InRange(Coins - coins, 1, Controls.instance.maxDropBreakable);
+				Assert.Contains("Text \"+" + (Coins - coins) + "\"", p.Do("screen"));
+
+				// Segment 120's jumpable obstacle in the middle lane at y 48.
+				p.Do("swipe left");
+				RunTo(p, 44.8f);
+				p.Do("key Space");
+				RunTo(p, 52);
+				Assert.Equal(0, Character.transform.position.x);
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+			}
+		}
+
+		[Fact]
+		public void Bots_run_ahead_once_seen_a_runaway_pays_money_on_its_last_hit_a_transport_bot_throws_and_clears_its_lane()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				// Segment 130's runaway bot in the middle lane at y 126.
+				Rocket(p, 114);
+				var runaway = Object.FindObjectsOfType<RunawayBot>().Single(b => b.transform.position.y > 0);
+				float y = runaway.transform.position.y;
+				Rocket(p, 125);
+				Assert.True(runaway.transform.position.y > y, "it runs ahead");
+				int money = Money;
+				Rocket(p, 150);
+				Assert.True(Money > money);
+				Assert.Contains("YOU CAUGHT", p.Do("screen"));
+
+				// Segment 140's transport bot in the right lane at y 204, an unbreakable obstacle ahead of it at y 214.
+				Rocket(p, 185);
+				var transport = Object.FindObjectsOfType<TransportBot>().Single(b => b.transform.position.y > 0);
+				var ahead = Object.FindObjectsOfType<Obstacle>().Single(o => o.id == 7 && o.transform.position == new Vector3(2, 214, 0));
+				Rocket(p, 200);
+				Assert.Contains("DODGE THE", p.Do("screen"));
+				Rocket(p, 220);
+				Assert.False(ahead.gameObject.activeSelf);
+				y = transport.transform.position.y;
+				Rocket(p, 280);
+				Assert.True(Object.FindObjectsOfType<Ammunition>().Any(a => a.transform.position.y > y)
+					|| Object.FindObjectsOfType<Cabage>().Any(c => c.name == "cabbage(Clone)" && c.transform.position.y > y), "it threw");
+			}
+		}
+	}
+}
