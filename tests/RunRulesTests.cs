@@ -259,5 +259,71 @@ namespace BaRunner.Tests
 					|| Object.FindObjectsOfType<Cabage>().Any(c => c.name == "cabbage(Clone)" && c.transform.position.y > y), "it threw");
 			}
 		}
+
+		[Fact]
+		public void Broken_obstacles_and_distance_advance_the_quests_a_finished_level_quest_shows_its_popup_and_pays()
+		{
+			using (var p = Boot())
+			{
+				var fences = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(3));
+				var run = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(136));
+				QuestManager.instance.currentLevelQuest = fences;
+				QuestManager.instance.currentDailyQuests.Add(run);
+				Farm(p);
+				// The fences in the middle lane: segment 121 at y 104 and 184, segment 140 at y 222.
+				Rocket(p, 150);
+				Assert.Equal(1, fences.value);
+				Assert.True(run.value > 50 && !run.isCompleted);
+				int coins = 0;
+				string log = "";
+				while (!fences.isCompleted)
+				{
+					coins = Coins;
+					log = p.Do("wait 0.02");
+					Rocket(p, Character.transform.position.y);
+				}
+				Assert.Contains("LOG: quest", log);
+				Assert.True(Coins - coins >= fences.bQuest.drop.count, "paid " + (Coins - coins));
+				Assert.Contains("<QuestPopup>", p.Do("screen"));
+				Assert.True(run.isCompleted);
+			}
+		}
+
+		[Fact]
+		public void A_new_record_completes_its_achievement_reported_and_offered_for_sharing_by_ResultWindow()
+		{
+			string data;
+			using (var p = new Play())
+			{
+				p.Do("wait 5");
+				data = p.Data;
+			}
+			using (var p = Boot(data))
+			{
+				Farm(p);
+				// Segment 120's jumpable obstacle in the middle lane at y 48 ends the run.
+				var screen = p.Do("wait 12", "click closeBtn", "wait 2", "screen");
+				Assert.Contains("Google Play Games: achievement ach_record at 100%", p.Log);
+				Assert.Contains("Singlerecordnone", AchievementsManager.instance.ToJson()["completed"].ToString());
+				Assert.Contains("<RecordPopup>", screen);
+				Assert.Contains("AchievementsWindowShare", screen);
+			}
+		}
+
+		[Fact]
+		public void A_record_past_the_next_location_unlock_points_unlocks_it_and_shows_LocationUnlockedWindow()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				Assert.False(UserData.instance.locations.CheckUnlock(2));
+				// Mesozoic unlocks at 200 m on Farm.
+				Rocket(p, 410);
+				var screen = p.Do("wait 10", "click closeBtn", "wait 2", "screen");
+				Assert.True(UserData.instance.locations.GetRecord(1) >= 200);
+				Assert.True(UserData.instance.locations.CheckUnlock(2));
+				Assert.Contains("LocationUnlockedWindow", screen);
+			}
+		}
 	}
 }
