@@ -9,7 +9,13 @@ namespace UnityEngine
 	{
 		public Vector2 velocity;
 		public float angularVelocity;
-		public bool isKinematic;
+		[SerializeField] bool m_IsKinematic;
+		// Made kinematic, a body stops; then it moves by the velocity it is given (the bots run so, a paused player stands).
+		public bool isKinematic
+		{
+			get { return m_IsKinematic; }
+			set { if (value) { velocity = Vector2.zero; angularVelocity = 0; } m_IsKinematic = value; }
+		}
 		[SerializeField] float m_Rotation;
 
 		public Vector2 position
@@ -66,7 +72,7 @@ namespace UnityEngine
 			return Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled).ToList();
 		}
 
-		// After FixedUpdate: bodies move by velocity (a kinematic one too, as Box2D moves it: the bots run so); then trigger enter / stay / exit for each pair where
+		// After FixedUpdate: bodies move by velocity (a kinematic one too); then trigger enter / stay / exit for each pair where
 		// one is a trigger and one has a body (not both kinematic), sent to the behaviours of both objects.
 		internal static void Step()
 		{
