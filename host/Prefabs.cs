@@ -169,6 +169,7 @@ namespace BaRunner.Host
 						Wiring.Object("Background", toggle);
 					}
 					Wiring.Set(c, "hintGOs", buffs.Select(b => Field(c, b)).ToArray()); // the buff toggles answer through the hint list
+					Places(Field(c, "topFriendsPanel"));
 					foreach (var hidden in new[] { "socialBtn", "topBtn", "buffsBtn", "topFriendsPanel" })
 					{
 						Field(c, hidden).SetActive(false);
@@ -215,13 +216,36 @@ namespace BaRunner.Host
 					c.gameObject.AddComponent<Image>().enabled = false; // its background, shown in LevelScene
 					Field(c, "backBtn").SetActive(false);
 				} },
+			{ "Windows/result", c => Places(Field(c, "topPanel")) },
+			{ "Windows/achievementShareWindow", Share }, { "Windows/locationUnlocked", Share },
+			{ "Windows/distanceShareWindow", Share }, { "Windows/firstPlaceShareWindow", Share },
 			{ "Panels/bankCoins", Bank }, { "Panels/bankMoneys", Bank },
 			{ "Panels/topFriends", c =>
 				{
 					Field(c, "scroll").SetActive(false);
-					Field(c, "auth").SetActive(false);
+					Under(c, Field(c, "auth"), "authBtn").SetActive(false);
 				} },
 		};
+
+		/// <summary>A share button's text and image, which ShareCommand turns into an OK button.</summary>
+		static void Share(Component c)
+		{
+			Wiring.Object("share_text", Field(c, "shareBtn").transform, typeof(Text));
+			Wiring.Object("Image", Field(c, "shareBtn").transform, typeof(Image));
+		}
+
+		/// <summary>A top of four: each place (hidden until filled) with the player's name, record and photo.</summary>
+		static void Places(GameObject top)
+		{
+			foreach (var place in new[] { "1stPlace", "2ndPlace", "3rdPlace", "4rdPlace" })
+			{
+				var go = Wiring.Object(place, top.transform);
+				Wiring.Object("Text", Wiring.Object("Description", go.transform).transform, typeof(Text));
+				Wiring.Object("Scores", go.transform, typeof(Text));
+				Wiring.Object("Photo", go.transform, typeof(Image));
+				go.SetActive(false);
+			}
+		}
 
 		static GameObject QuestItem()
 		{

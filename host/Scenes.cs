@@ -25,7 +25,8 @@ namespace BaRunner.Host
 		{
 			var main = Wiring.Object("Main", null, typeof(Garmerel.Utils.DontDestroyOnLoad), typeof(Main), typeof(SceneManager),
 				typeof(LibraryManager), typeof(PFLogManager), typeof(TutorialManager), typeof(TutorialData), typeof(QuestManager),
-				typeof(AchievementsManager), typeof(DeviceInfo), typeof(AudioSource), typeof(AudioManager), typeof(BankManager));
+				typeof(AchievementsManager), typeof(DeviceInfo), typeof(AudioSource), typeof(AudioManager), typeof(BankManager),
+				typeof(UnityAdsController), typeof(NotificationDelegate));
 			Wiring.Set(main.GetComponent<SceneManager>(), "loaderPrefab", Engine.Prefab("UI/Loading"));
 			Wiring.Set(main.GetComponent<TutorialManager>(), "highlightPrefab", Engine.Prefab("UI/TutorialHighlight"));
 			main.GetComponent<TutorialData>().circleSizes = new[] { new Vector2(200, 200), new Vector2(300, 300) };
