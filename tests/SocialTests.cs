@@ -60,6 +60,39 @@ namespace BaRunner.Tests
 			}
 		}
 
+		[Theory]
+		[InlineData("fbBtn", "Facebook: POST me/barunner:get {\"fb:explicitly_shared\":\"true\",\"achievement\"")]
+		[InlineData("vkBtn", "VK: wall.post (1001) I got an achievement in BaRunner.")]
+		public void Sharing_an_achievement_posts_the_platform_actions_text_on_the_wall(string button, string post)
+		{
+			using (new Online())
+			using (var p = new Play())
+			{
+				SignIn(p, button);
+				WindowsDelegate.instance.ShowAchievementsShareWindow(1); // ResultWindow opens it after a run that completed one
+				var log = p.Do("wait 1", "click shareBtn", "wait 1");
+				Assert.Contains(post, log);
+				Assert.Contains("LOG: platform_action", log);
+				Assert.DoesNotContain("AchievementsWindowShare", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void Share_turns_into_an_OK_that_closes_when_not_signed_in()
+		{
+			using (new Online())
+			using (var p = new Play())
+			{
+				p.Do("wait 8", "click playBtn", "wait 3", "click closeBtn", "wait 1");
+				WindowsDelegate.instance.ShowAchievementsShareWindow(1);
+				p.Do("wait 1");
+				Assert.Contains("share_text \"OK\"", GameHost.Screen());
+				var log = p.Do("click shareBtn", "wait 1");
+				Assert.DoesNotContain("POST", log);
+				Assert.DoesNotContain("AchievementsWindowShare", GameHost.Screen());
+			}
+		}
+
 		[Fact]
 		public void Logout_after_a_sign_in_returns_to_the_start_screen_signed_out()
 		{
