@@ -104,15 +104,6 @@ namespace BaRunner.Host
 
 			// The drop texts hide a second after they show.
 			Engine.AddAnimationEvent("DropText", 1, "Perform");
-
-			// The share windows ResultWindow opens: ShareCommand turns their share button into OK through its children
-			// "share_text" and "Image" (the window prefabs are Prefabs'; this is what their share button held).
-			foreach (var path in new[] { "Windows/locationUnlocked", "Windows/achievementShareWindow" })
-			{
-				var share = ((Button)Wiring.Get(Engine.Prefab(path).GetComponent<Garmerel.UI.Window>(), "shareBtn")).transform;
-				Wiring.Object("share_text", share, typeof(Text));
-				Wiring.Object("Image", share, typeof(Image));
-			}
 		}
 
 		/// <summary>A cell's root: a blank sprite and a trigger box on a layer.</summary>
