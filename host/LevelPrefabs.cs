@@ -40,27 +40,10 @@ namespace BaRunner.Host
 				return go;
 			});
 
-			var farm = Garmerel.Constants.CELL.LEVEL.FARM.keyPath;
-			foreach (var id in new[] { 1, 2, 7 })
+			foreach (var location in new[] { 1, 2, 3 })
 			{
-				var cellId = id;
-				Engine.RegisterPrefab(farm[id], () => Obstacle<Obstacle>(farm[cellId], cellId, id != 1));
+				Location(Garmerel.Constants.CELL.FindKV(location));
 			}
-			Engine.RegisterPrefab(farm[3], () =>
-			{
-				var go = Bot<RunawayBot>(farm[3], 3);
-				go.GetComponent<RunawayBot>().lastDropEffectPrefab = Engine.Prefab("FX/smoke");
-				return go;
-			});
-			Engine.RegisterPrefab(farm[4], () =>
-			{
-				var go = Bot<TransportBot>(farm[4], 4);
-				var bot = go.GetComponent<TransportBot>();
-				bot.ammunitionPrefab = Engine.Prefab("Cells/ammunition");
-				bot.cabagePrefab = Engine.Prefab("Boosts/cabbage");
-				bot.spawnPoint = Wiring.Make("spawnPoint", go.transform).transform;
-				return go;
-			});
 			Engine.RegisterPrefab("Cells/ammunition", () =>
 			{
 				var go = Obstacle<Ammunition>("ammunition", 5, false);
@@ -75,12 +58,6 @@ namespace BaRunner.Host
 				go.AddComponent<ObstacleVisibility>();
 				return go;
 			});
-			Engine.RegisterPrefab(farm[1040], () => Decor("background", typeof(BackgroundVisibility)));
-			for (int i = 1042; i <= 1045; i++)
-			{
-				var path = farm[i];
-				Engine.RegisterPrefab(path, () => Decor(path.Substring(path.LastIndexOf('/') + 1), typeof(DecoreVisibility)));
-			}
 
 			var boosts = Garmerel.Constants.CELL.keyPathBst;
 			Engine.RegisterPrefab(boosts[1], () =>
@@ -95,15 +72,59 @@ namespace BaRunner.Host
 			Engine.RegisterPrefab(boosts[3], () => Boost<Rocket>("rocket", 3, false));
 			Engine.RegisterPrefab(boosts[4], () => Boost<Magnet>("magnet", 4, true));
 			Engine.RegisterPrefab(boosts[5], () => Boost<Bubble>("bubble", 5, false));
-			Engine.RegisterPrefab(boosts[9], () =>
+			foreach (var id in new[] { 9, 10 })
 			{
-				var go = Boost<Cabage>("cabbage", 9, true);
-				Wiring.Set(go.GetComponent<Cabage>(), "sr", go.GetComponent<SpriteRenderer>());
-				return go;
-			});
+				// The default skin's cabbage, and skin 3's food (named by its bundle).
+				var cellId = id;
+				Engine.RegisterPrefab(boosts[id], () =>
+				{
+					var go = Boost<Cabage>(boosts[cellId].Substring(boosts[cellId].LastIndexOf('/') + 1), cellId, cellId == 9);
+					Wiring.Set(go.GetComponent<Cabage>(), "sr", go.GetComponent<SpriteRenderer>());
+					return go;
+				});
+			}
 
 			// The drop texts hide a second after they show.
 			Engine.AddAnimationEvent("DropText", 1, "Perform");
+		}
+
+		/// <summary>A location's cells (Farm's in Resources, the others' named by their bundle): obstacles, bots, the
+		/// background and decor, and where it has events their background, entry, door and decor.</summary>
+		static void Location(System.Collections.Generic.Dictionary<int, string> keyPath)
+		{
+			foreach (var id in new[] { 1, 2, 7 })
+			{
+				var cellId = id;
+				Engine.RegisterPrefab(keyPath[id], () => Obstacle<Obstacle>(keyPath[cellId], cellId, cellId != 1));
+			}
+			Engine.RegisterPrefab(keyPath[3], () =>
+			{
+				var go = Bot<RunawayBot>(keyPath[3], 3);
+				go.GetComponent<RunawayBot>().lastDropEffectPrefab = Engine.Prefab("FX/smoke");
+				return go;
+			});
+			Engine.RegisterPrefab(keyPath[4], () =>
+			{
+				var go = Bot<TransportBot>(keyPath[4], 4);
+				var bot = go.GetComponent<TransportBot>();
+				bot.ammunitionPrefab = Engine.Prefab("Cells/ammunition");
+				bot.cabagePrefab = Engine.Prefab("Boosts/cabbage");
+				bot.spawnPoint = Wiring.Make("spawnPoint", go.transform).transform;
+				return go;
+			});
+			foreach (var pair in keyPath)
+			{
+				// 1040 and 1047 backgrounds; 1042.. decor, 1048 entry, 1049 door, 1057.. event decor (1041, 1056 are prefixes).
+				var path = pair.Value;
+				if (pair.Key == 1040 || pair.Key == 1047)
+				{
+					Engine.RegisterPrefab(path, () => Decor(path.Substring(path.LastIndexOf('/') + 1), typeof(BackgroundVisibility)));
+				}
+				else if (pair.Key > 1041 && pair.Key != 1056)
+				{
+					Engine.RegisterPrefab(path, () => Decor(path.Substring(path.LastIndexOf('/') + 1), typeof(DecoreVisibility)));
+				}
+			}
 		}
 
 		/// <summary>A cell's root: a blank sprite and a trigger box on a layer.</summary>

@@ -52,6 +52,11 @@ namespace BaRunner.Host
 			});
 			Engine.RegisterPrefab("UI/TutorialHighlight", () => Wiring.Object("TutorialHighlight", null, typeof(RectTransform), typeof(TutorialHighlight)));
 			Engine.RegisterPrefab("Audio/AudioObject", () => Wiring.Object("AudioObject", null, typeof(AudioSource)));
+			// The textures of the server's bundles, which name them by these paths: the locations' previews, skin 3's stamina bar.
+			foreach (var texture in new[] { "Previews/preview_2", "Previews/preview_3", "bar_buttom", "bar_top" })
+			{
+				Engine.RegisterAsset(texture, new Texture2D(256, 256) { name = texture.Substring(texture.LastIndexOf('/') + 1) });
+			}
 
 			// The animation clips' events: the loading screen, the loader, a view's show and a panel's hide.
 			Engine.AddAnimationEvent("LoadScene", 0.5f, "LoadStartScene");

@@ -47,10 +47,11 @@ namespace BaRunner.Server
 			libraryUrl = root.Host + root.AbsolutePath + "Library_and_" + libraryVersion + ".unity3d";
 			files[root.AbsolutePath + "Library_and_" + libraryVersion + ".unity3d"] =
 				Encoding.UTF8.GetBytes(Host.Bundle.Build(json, JObject.Parse(File.ReadAllText(Path.Combine(library, "locale_ru.json")))));
-			// A location's bundle holds the objects LocationButton and LevelController load from it (CELL) and its preview,
-			// a skin's those of CELL.FindSkinRes; each by its Resources path, as the engine stand-in's bundles name them.
+			// A location's bundle holds the objects LocationButton and LevelController load from it (CELL) and its preview
+			// ("preview_<id>", a texture the game holds as Previews/preview_<id>), a skin's those of CELL.FindSkinRes; each
+			// names the Resources path of its object, as the engine stand-in's bundles do.
 			foreach (var item in json["location"].Where(i => i["bundle"]["file"] != null))
-				Bundle(root.AbsolutePath + item["bundle"]["file"], Garmerel.Constants.CELL.FindKV((int)item["id"]).Values.Concat(new[] { "Previews/preview_" + item["id"] }));
+				Bundle(root.AbsolutePath + item["bundle"]["file"], Garmerel.Constants.CELL.FindKV((int)item["id"]).Values, "preview_" + item["id"], "Previews/preview_" + item["id"]);
 			foreach (var item in json["skin"].Where(i => i["bundle"]["file"] != null))
 				Bundle(root.AbsolutePath + item["bundle"]["file"], Garmerel.Constants.CELL.FindSkinRes((int)item["id"]));
 			listener = new TcpListener(IPAddress.Loopback, port);
@@ -74,9 +75,12 @@ namespace BaRunner.Server
 
 		public void Dispose() { listener.Stop(); }
 
-		void Bundle(string path, IEnumerable<string> names)
+		// Each object under its path as name, and the pairs of name and path that follow.
+		void Bundle(string path, IEnumerable<string> names, params string[] more)
 		{
-			files[path] = Encoding.UTF8.GetBytes(UnityEngine.AssetBundle.Serialize(names.Distinct().ToDictionary(n => n, n => (object)n)));
+			var assets = names.Distinct().ToDictionary(n => n, n => (object)n);
+			for (int i = 0; i < more.Length; i += 2) assets[more[i]] = more[i + 1];
+			files[path] = Encoding.UTF8.GetBytes(UnityEngine.AssetBundle.Serialize(assets));
 		}
 
 		async Task Accept()
