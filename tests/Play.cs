@@ -44,6 +44,8 @@ namespace BaRunner.Tests
 			{
 				field.Key.SetValue(null, field.Value);
 			}
+			// The bundles DLCManager loaded stay in its table, which is filled in place: a new process starts with an empty one.
+			typeof(Garmerel.Utils.DLCManager).TypeInitializer.Invoke(null, null);
 			var user = Activator.CreateInstance(typeof(UserData), true);
 			foreach (var field in typeof(UserData).GetFields(BindingFlags.Instance | all))
 			{
