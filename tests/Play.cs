@@ -45,7 +45,7 @@ namespace BaRunner.Tests
 				field.Key.SetValue(null, field.Value);
 			}
 			// The bundles DLCManager loaded stay in its table, which is filled in place: a new process starts with an empty one.
-			typeof(Garmerel.Utils.DLCManager).TypeInitializer.Invoke(null, null);
+			((System.Collections.IDictionary)typeof(Garmerel.Utils.DLCManager).GetField("assetBundleRefs", BindingFlags.Static | all).GetValue(null)).Clear();
 			var user = Activator.CreateInstance(typeof(UserData), true);
 			foreach (var field in typeof(UserData).GetFields(BindingFlags.Instance | all))
 			{
