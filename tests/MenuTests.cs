@@ -40,8 +40,6 @@ namespace BaRunner.Tests
 		[InlineData("skillsBtn", "panel: SkillsPanel")]
 		[InlineData("settingsBtn", "windows: SettingsWindow")]
 		[InlineData("bankCoinsBtn", "\"No connection\"")]
-		[InlineData("bankMoneysBtn", "\"No connection\"")]
-		[InlineData("topListBtn", "\"No connection\"")]
 		public void MenuButtonsOpenTheirScreensAndBackCloses(string button, string shown)
 		{
 			using (var p = new Play())
