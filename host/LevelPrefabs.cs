@@ -101,6 +101,9 @@ namespace BaRunner.Host
 			{
 				var go = Bot<RunawayBot>(keyPath[3], 3);
 				go.GetComponent<RunawayBot>().lastDropEffectPrefab = Engine.Prefab("FX/smoke");
+				// Inspector value (not in the repo, a guess): the shift each physics step of the leap a hit sets off until the bot
+				// is 6 cells ahead; at zero it only runs on, slower, and the player passes it while it cannot be hit.
+				go.GetComponent<RunawayBot>().hitVelocity = new Vector2(0, 0.2f);
 				return go;
 			});
 			Engine.RegisterPrefab(keyPath[4], () =>

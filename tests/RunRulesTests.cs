@@ -261,6 +261,41 @@ namespace BaRunner.Tests
 		}
 
 		[Fact]
+		public void A_plain_hit_on_the_runaway_drops_coins_and_it_leaps_ahead()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				// One rocket over segments 110 and 120, then the player runs at Farm's top speed (12; the bot runs 9.9).
+				Rocket(p, 50);
+				while (Character.primaryBoost.currentState == BoostState.Special)
+				{
+					p.Do("wait 0.1");
+				}
+				Character.verticalSpeed = Player.Data.maxSpeed;
+				// A bubble (key F) breaks on segment 130's wall in the middle lane at y 136 (in it a hit would be the last); the
+				// bot runs on in the middle lane.
+				RunTo(p, 120);
+				p.Do("key F");
+				var runaway = Object.FindObjectsOfType<RunawayBot>().Single(b => b.transform.position.y > 0);
+				var text = Player.Contollers.level.runawayBotText;
+				int coins = Coins;
+				while (text.text != "Hit! Again!" && Character.transform.position.y < 200)
+				{
+					coins = Coins;
+					p.Do("wait 0.02");
+				}
+				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
+				Assert.InRange(Coins - coins, 1, Controls.instance.maxDropRunawayBot);
+				var screen = p.Do("screen");
+				Assert.Contains("Hit! Again!", screen);
+				Assert.Contains("Text \"+" + (Coins - coins) + "\"", screen);
+				p.Do("wait 0.5");
+				Assert.True(runaway.transform.position.y > Character.transform.position.y + 3, "it leaps ahead");
+			}
+		}
+
+		[Fact]
 		public void Broken_obstacles_and_distance_advance_the_quests_a_finished_level_quest_shows_its_popup_and_pays()
 		{
 			using (var p = Boot())
