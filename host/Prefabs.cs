@@ -85,6 +85,10 @@ namespace BaRunner.Host
 				}
 			}
 			Wiring.Wire(view);
+			if (view is Popup && !(view is TutorialPopup))
+			{
+				go.AddComponent<Garmerel.Utils.DestroyAfter>(); // its show clip ended it (the tutorial's TutorialManager hides)
+			}
 			Action<Component> dress;
 			if (dresses.TryGetValue(path, out dress))
 			{
@@ -221,7 +225,14 @@ namespace BaRunner.Host
 					c.gameObject.AddComponent<Image>().enabled = false; // its background, shown in LevelScene
 					Field(c, "backBtn").SetActive(false);
 				} },
-			{ "Windows/result", c => Places(Field(c, "topPanel")) },
+			{ "Windows/result", c =>
+				{
+					Places(Field(c, "topPanel"));
+					Under(c, Field(c, "overtakenFriendImage"), "overtakenMyImage"); // shown with the friend it overtook
+					Field(c, "overtakenFriendImage").SetActive(false); // shown when the top says so
+					Field(c, "leaderImage").SetActive(false);
+				} },
+			{ "Windows/pausePanel", c => Group(c, "progress", "currentCountQuest") },
 			{ "Windows/achievementShareWindow", Share }, { "Windows/locationUnlocked", Share },
 			{ "Windows/distanceShareWindow", Share }, { "Windows/firstPlaceShareWindow", Share },
 			{ "Panels/bankCoins", Bank }, { "Panels/bankMoneys", Bank },

@@ -9,12 +9,11 @@ namespace BaRunner.Tests
 	/// <summary>Location and skin bundles downloaded from the stand-in server before they are used (issues 4 and 7).</summary>
 	public class BundleTests
 	{
-		/// <summary>Boots online to the main menu, past the daily quests window, Farm's tutorial done.</summary>
+		/// <summary>Boots online to the main menu, past the daily quests window, Farm's tutorial not done: a location's run
+		/// starts with its tutorial segment.</summary>
 		static void Menu(Play p)
 		{
-			p.Do("wait 8");
-			TutorialManager.Instance.levelTutorialIsComplete = true;
-			p.Do("click playBtn", "wait 3", "click closeBtn", "wait 1");
+			p.Do("wait 8", "click playBtn", "wait 3", "click closeBtn", "wait 1");
 		}
 
 		/// <summary>The names of the run's spawned objects.</summary>

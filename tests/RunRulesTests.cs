@@ -321,6 +321,26 @@ namespace BaRunner.Tests
 				Assert.True(Coins - coins >= fences.bQuest.drop.count, "paid " + (Coins - coins));
 				Assert.Contains("<QuestPopup>", p.Do("screen"));
 				Assert.True(run.isCompleted);
+				// Paused with the level quest done, the panel keeps its buttons (its count's group is hidden); continue runs on.
+				Assert.Contains("continueBtn [button]", p.Do("wait 1", "click pauseBtn", "wait 1", "screen"));
+				float y = Character.transform.position.y;
+				p.Do("click continueBtn", "wait 4");
+				Assert.True(Character.transform.position.y > y);
+			}
+		}
+
+		[Fact]
+		public void A_second_run_in_the_session_counts_its_level_quest_from_zero()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				p.Do("wait 4");
+				var run = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(1));
+				QuestManager.instance.currentLevelQuest = run;
+				Farm(p);
+				p.Do("wait 2");
+				Assert.True(run.value > 0 && run.value <= Character.passDistance, run.value + " at " + Character.passDistance);
 			}
 		}
 
@@ -337,7 +357,7 @@ namespace BaRunner.Tests
 			{
 				Farm(p);
 				// Segment 120's jumpable obstacle in the middle lane at y 48 ends the run.
-				var screen = p.Do("wait 12", "click closeBtn", "wait 2", "screen");
+				var screen = p.Do("wait 12", "click closeBtn", "wait 0.5", "screen");
 				Assert.Contains("Google Play Games: achievement ach_record at 100%", p.Log);
 				Assert.Contains("Singlerecordnone", AchievementsManager.instance.ToJson()["completed"].ToString());
 				Assert.Contains("<RecordPopup>", screen);

@@ -102,21 +102,45 @@ namespace BaRunner.Tests
 		}
 
 		[Fact]
-		public void The_top_list_shows_the_servers_records_with_the_players_row_best_first()
+		public void The_top_list_shows_the_friends_records_with_the_players_row_best_first()
 		{
 			var offers = JObject.Parse("{ tasks: { addLocation: [ { id: 1, score: 200 } ] } }");
+			Environment.SetEnvironmentVariable("STANDIN_FRIENDS", "2002:Ann Lee,2003:Bob Ray");
 			using (var online = new Online(offers))
 			using (var p = new Play())
 			{
 				online.Send("fb", "mobile.sync", "authvars={\"platformId\":\"2002\"}&location=[{\"id\":\"1\",\"score\":\"500\"}]");
 				online.Send("fb", "mobile.sync", "authvars={\"platformId\":\"2003\"}&location=[{\"id\":\"1\",\"score\":\"90\"}]");
+				online.Send("fb", "mobile.sync", "authvars={\"platformId\":\"2004\"}&location=[{\"id\":\"1\",\"score\":\"300\"}]");
 				p.Do("wait 8");
 				p.Do(SignIn.Split('\n'));
 				var log = p.Do("click topListBtn", "wait 3", "screen");
+				Environment.SetEnvironmentVariable("STANDIN_FRIENDS", null);
 				Assert.Contains("POST game-host.example/barunner-fb/mobile.topAll/", log);
 				var rows = log.Substring(log.IndexOf("<TopListPanel>"));
 				int first = rows.IndexOf("\"500\""), mine = rows.IndexOf("\"200\""), last = rows.IndexOf("\"90\"");
 				Assert.True(first > 0 && first < mine && mine < last, rows);
+				Assert.DoesNotContain("\"300\"", rows);
+			}
+		}
+
+		[Fact]
+		public void Online_boots_load_the_saved_user_once_its_unlocks_stay_single()
+		{
+			var offers = JObject.Parse("{ tasks: { addLocation: [ { id: 2, score: 150 } ] } }");
+			using (var online = new Online(offers))
+			{
+				string data;
+				using (var p = new Play())
+				{
+					p.Do("wait 8", "quit");
+					data = p.Data;
+				}
+				using (var p = new Play(data))
+				{
+					Assert.Contains("LoadFromSave", p.Do("wait 8", "quit"));
+					Assert.Equal(1, UserData.instance.locations.GetUnlocked());
+				}
 			}
 		}
 

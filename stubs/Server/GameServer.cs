@@ -29,7 +29,8 @@ namespace BaRunner.Server
 		readonly string libraryUrl;
 		readonly JObject offers;
 
-		/// <summary>Each user synced: platform/platformId -> id, platform_id, sessionCount, records (location -> best), given.</summary>
+		/// <summary>Each user synced: platform/platformId -> id, platform_id, sessionCount, records (location -> best), given,
+		/// friends (their platform ids, as its last sync sent them).</summary>
 		public readonly Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
 		/// <summary>The mobile.log rows received, and the billing.callback purchases.</summary>
 		public readonly JArray Log = new JArray(), Purchases = new JArray();
@@ -209,6 +210,7 @@ namespace BaRunner.Server
 					return new JObject { { "lib", new JObject { { "lib", libraryUrl } } } };
 				case "mobile.sync":
 					if (form.ContainsKey("newSession") && form["newSession"] == "1") user["sessionCount"] = (int)user["sessionCount"] + 1;
+					if (form.ContainsKey("friends")) user["friends"] = new JArray(form["friends"].Trim('[', ']').Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 					if (!string.IsNullOrEmpty(form["location"]))
 					{
 						foreach (var record in JArray.Parse(form["location"]))
@@ -228,12 +230,12 @@ namespace BaRunner.Server
 					}
 					return answer;
 				case "mobile.top":
-					return new JArray(Top(platform, u => Record(u, form["level"])).Take(int.Parse(form["limit"])));
+					return new JArray(Top(user, u => Record(u, form["level"])).Take(int.Parse(form["limit"])));
 				case "mobile.topAll":
-					return Top(platform, u => u["records"].Values().Sum(v => (int)v));
+					return Top(user, u => u["records"].Values().Sum(v => (int)v));
 				case "mobile.overtaking":
 					// the players whose record on the level the sent distance passes, nearest first
-					return new JArray(Top(platform, u => u == user ? 0 : Record(u, form["level"])).Where(r => (int)r["distance"] < int.Parse(form["distance"])));
+					return new JArray(Top(user, u => u == user ? 0 : Record(u, form["level"])).Where(r => (int)r["distance"] < int.Parse(form["distance"])));
 				case "mobile.log":
 					var rows = JArray.Parse(form["log"]);
 					foreach (var row in rows) Log.Add(row);
@@ -251,7 +253,7 @@ namespace BaRunner.Server
 			JObject user;
 			if (!Users.TryGetValue(platform + "/" + platformId, out user))
 			{
-				user = new JObject { { "id", (Users.Count + 1).ToString() }, { "platform", platform }, { "platform_id", platformId }, { "sessionCount", 0 }, { "records", new JObject() }, { "given", false } };
+				user = new JObject { { "id", (Users.Count + 1).ToString() }, { "platform", platform }, { "platform_id", platformId }, { "sessionCount", 0 }, { "records", new JObject() }, { "given", false }, { "friends", new JArray() } };
 				Users[platform + "/" + platformId] = user;
 			}
 			return user;
@@ -262,10 +264,11 @@ namespace BaRunner.Server
 			return user["records"][level] == null ? 0 : (int)user["records"][level];
 		}
 
-		// The platform's users with a score above 0, best first, as { platform_id, distance }.
-		JArray Top(string platform, Func<JObject, int> score)
+		// The user and its friends on its platform with a score above 0, best first, as { platform_id, distance }.
+		JArray Top(JObject user, Func<JObject, int> score)
 		{
-			return new JArray(Users.Values.Where(u => (string)u["platform"] == platform).Select(u => new { u, s = score(u) }).Where(x => x.s > 0)
+			var friends = user["friends"].Values<string>().ToList();
+			return new JArray(Users.Values.Where(u => (string)u["platform"] == (string)user["platform"] && (u == user || friends.Contains((string)u["platform_id"]))).Select(u => new { u, s = score(u) }).Where(x => x.s > 0)
 				.OrderByDescending(x => x.s).Select(x => new JObject { { "platform_id", x.u["platform_id"] }, { "distance", x.s } }));
 		}
 

@@ -168,7 +168,7 @@ namespace UnityEngine
 			Time.time = Time.deltaTime = 0; Time.timeScale = 1;
 			Application.loadedLevelName = "";
 			PlayerPrefs.prefs = null;
-			Input.Reset(); Animator.Reset(); Physics2D.Reset(); Caching.CleanCache();
+			Input.Reset(); Animator.Reset(); Physics2D.Reset();
 			Random.rng = new System.Random(1);
 		}
 
@@ -270,22 +270,36 @@ namespace UnityEngine
 
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
-	// A fixed stand-in device.
+	// The stand-in device: a fixed model and system.
 	public static class SystemInfo
 	{
-		public static string deviceUniqueIdentifier { get { return "0123456789abcdef0123456789abcdef"; } }
+		// A data folder is one device: its id is made once and kept there.
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				var path = Path.Combine(Application.persistentDataPath ?? ".", "deviceUniqueIdentifier");
+				if (!File.Exists(path))
+				{
+					Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+					File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+				}
+				return File.ReadAllText(path);
+			}
+		}
 		public static string deviceModel { get { return "Stand-in Phone"; } }
 		public static string deviceName { get { return "stand-in"; } }
 		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 	}
 
-	// Bundles downloaded in this run count as cached.
+	// The bundles WWW.LoadFromCacheOrDownload fetched, kept on the device: a file a url and version under Application.persistentDataPath/Cache.
 	public static class Caching
 	{
-		internal static HashSet<string> cached = new HashSet<string>();
+		static string Folder { get { return Path.Combine(Application.persistentDataPath ?? ".", "Cache"); } }
+		internal static string FilePath(string url, int version) { return Path.Combine(Folder, Uri.EscapeDataString(url) + "@" + version); }
 		public static bool ready { get { return true; } }
-		public static bool IsVersionCached(string url, int version) { return cached.Contains(url + "@" + version); }
-		public static bool CleanCache() { cached.Clear(); return true; }
+		public static bool IsVersionCached(string url, int version) { return File.Exists(FilePath(url, version)); }
+		public static bool CleanCache() { if (Directory.Exists(Folder)) Directory.Delete(Folder, true); return true; }
 	}
 }

@@ -65,8 +65,14 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
 		{
+			var path = Caching.FilePath(url, version);
+			if (File.Exists(path)) return new WWW(path);
 			var www = new WWW(url);
-			if (www.error == null) Caching.cached.Add(url + "@" + version);
+			if (www.error == null)
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.WriteAllBytes(path, www.bytes);
+			}
 			return www;
 		}
 

@@ -27,6 +27,8 @@ public class TutorialController : MonoBehaviour
 
     void Update()
     {
+        if (Player.Contollers.character == null)
+            return;
 
         if (Player.Contollers.character.passDistance > 5 && !isSwipePresented)
         {

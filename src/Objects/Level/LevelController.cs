@@ -168,11 +168,7 @@ public class LevelController : MonoBehaviour
             UserData.instance.isTutorialComplete = true;
         }
 
-        if (enumLvl == Levels.Farm)
-        {
-            LoadCells(locationItem.segmentsRootTutorial);
-        }
-
+        LoadCells(locationItem.segmentsRootTutorial);
         LoadCells(locationItem.segmentsRootFirst);
         LoadCells(locationItem.segmentsRootSimple);
         LoadCells(locationItem.segmentsRootMedium);

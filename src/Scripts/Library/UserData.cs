@@ -285,6 +285,7 @@ public class LevelStatistics
     {
         Player.Contollers.character.OnTriggerEnter -= OnPlayerTriggerEnter;
         QuestManager.instance.ResetTemp();
+        instance = null;
     }
 }
 

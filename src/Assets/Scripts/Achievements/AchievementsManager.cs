@@ -40,6 +40,7 @@ public class AchievementsManager : MonoBehaviour {
             }
         }
         achievementsProgress = achievementsProgr;
+        completed.Clear ();
 
         if (data != null && data["completed"] != null) {
             var jArray = data["completed"] as JArray;

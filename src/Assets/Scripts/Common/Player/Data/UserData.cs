@@ -333,7 +333,12 @@ public class UserData
     }
 
 	void Clean ()
-	{}
+	{
+		var onMoneyChange = this.money.onMoneyChange;
+		this.isInit = false;
+		this.Init ();
+		this.money.onMoneyChange = onMoneyChange;
+	}
     
 
 	public static void GetSave (string platform, string id)
