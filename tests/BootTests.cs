@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -34,9 +37,12 @@ namespace BaRunner.Tests
 				var log = p.Do("wait 5", "key Escape", "wait 1", "screen");
 				Assert.Contains("windows: ConfirmWindow", log);
 				Assert.Contains("\"Quit the game?\"", log);
+				// Happy time on yesterday's weekday at midnight: next week's.
+				Controls.instance.happyTime = new List<string> { "0 0 0 * * " + ((int)DateTime.Now.DayOfWeek + 6) % 7 };
 				log = p.Do("click confirmBtn", "wait 1");
 				Assert.True(Engine.QuitRequested);
 				Assert.Contains("User save", log);
+				Assert.InRange(int.Parse(Regex.Match(log, @"LocalNotify\(43363, .*, (\d+)\)").Groups[1].Value), 4 * 86400, 7 * 86400);
 			}
 		}
 

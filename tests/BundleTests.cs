@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using BaRunner.Host;
 using Garmerel.Utils;
 using UnityEngine;
@@ -83,6 +84,23 @@ namespace BaRunner.Tests
 				log += p.Do("key H", "wait 0.5");
 				Assert.True(Player.Contollers.character.GetComponent<BoxCollider2D>().size.x > size.x);
 				Assert.DoesNotContain("Exception", log);
+			}
+		}
+
+		/// <summary>A skin's download that failed offline, tried again online, loads each of its assets once.</summary>
+		[Fact]
+		public void A_failed_skin_download_tried_again_loads_its_assets_once()
+		{
+			using (var p = new Play())
+			{
+				p.Do("wait 5", "click playBtn", "wait 3", "click closeBtn", "wait 1");
+				Assert.Contains("\"Download error\"", p.Do("click appearanceBtn", "wait 1", "click skin2/buyButton", "wait 2", "screen"));
+				using (new Online())
+				{
+					var log = p.Do("click closeBtn", "wait 1", "click skin2/buyButton", "wait 2");
+					Assert.Contains("Cache Loaded", log);
+					Assert.Single(Regex.Matches(log, "Load bar_top"));
+				}
 			}
 		}
 	}

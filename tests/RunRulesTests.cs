@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -118,6 +119,26 @@ namespace BaRunner.Tests
 		}
 
 		[Fact]
+		public void A_rocket_paused_keeps_its_time_through_a_continue_and_a_second_pause()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				while (Character.primaryBoost.currentState != BoostState.Special)
+				{
+					p.Do("key H", "wait 0.1");
+				}
+				// 5 s of rocket: 1 s, a pause, 1 s, a 6 s pause, then the 3 s left.
+				p.Do("wait 1", "click pauseBtn", "wait 1", "click continueBtn", "wait 1", "click pauseBtn", "wait 6");
+				Assert.Equal(BoostState.Special, Character.primaryBoost.currentState);
+				p.Do("click continueBtn", "wait 2.5");
+				Assert.Equal(BoostState.Special, Character.primaryBoost.currentState);
+				p.Do("wait 0.8");
+				Assert.Equal(BoostState.None, Character.primaryBoost.currentState);
+			}
+		}
+
+		[Fact]
 		public void Bubble_passes_one_obstacle_and_breaks_on_it()
 		{
 			using (var p = Boot())
@@ -216,6 +237,7 @@ namespace BaRunner.Tests
 				Assert.Equal(2, Character.transform.position.x);
 				Assert.Equal(PlayerState.Run, Player.Contollers.state.currentState);
 				Assert.InRange(Coins - coins, 1, Controls.instance.maxDropBreakable);
+				Assert.NotEqual(0, Camera.main.transform.position.x); // the break shakes the camera
 				Assert.Contains("Text \"+" + (Coins - coins) + "\"", p.Do("screen"));
 
 				// Segment 120's jumpable obstacle in the middle lane at y 48.
@@ -251,6 +273,13 @@ namespace BaRunner.Tests
 				var ahead = Object.FindObjectsOfType<Obstacle>().Single(o => o.id == 7 && o.transform.position == new Vector3(2, 214, 0));
 				Rocket(p, 200);
 				Assert.Contains("DODGE THE", p.Do("screen"));
+				// Its first move (to the middle lane) makes up what it fell behind since it was seen, and no more.
+				float lead = transport.transform.position.y - Character.transform.position.y;
+				while (transport.transform.position.x != 0 && Character.transform.position.y < 280)
+				{
+					Rocket(p, Character.transform.position.y + 0.1f);
+				}
+				Assert.True(transport.transform.position.y - Character.transform.position.y < lead + 1, "ahead by " + lead);
 				Rocket(p, 220);
 				Assert.False(ahead.gameObject.activeSelf);
 				y = transport.transform.position.y;
@@ -302,13 +331,20 @@ namespace BaRunner.Tests
 			{
 				var fences = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(3));
 				var run = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(136));
+				var coins1 = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(137));
+				var coins2 = QuestData.CreateQuestData(QuestLibrary.instance.GetItem(137));
 				QuestManager.instance.currentLevelQuest = fences;
 				QuestManager.instance.currentDailyQuests.Add(run);
+				QuestManager.instance.currentDailyQuests.Add(coins1);
+				QuestManager.instance.currentDailyQuests.Add(coins2);
 				Farm(p);
 				// The fences in the middle lane: segment 121 at y 104 and 184, segment 140 at y 222.
 				Rocket(p, 150);
 				Assert.Equal(1, fences.value);
 				Assert.True(run.value > 50 && !run.isCompleted);
+				// Two daily collect quests each count every coin.
+				Assert.True(coins1.value > 0);
+				Assert.Equal(coins1.value, coins2.value);
 				int coins = 0;
 				string log = "";
 				while (!fences.isCompleted)
@@ -326,6 +362,30 @@ namespace BaRunner.Tests
 				float y = Character.transform.position.y;
 				p.Do("click continueBtn", "wait 4");
 				Assert.True(Character.transform.position.y > y);
+			}
+		}
+
+		[Fact]
+		public void A_location_without_hard_segments_repeats_its_medium_ones()
+		{
+			using (var p = Boot())
+			{
+				LocationLibrary.instance.GetItem(1).segmentsRootHard.segments.Clear();
+				Farm(p);
+				Rocket(p, 300);
+				Assert.Contains(Object.FindObjectsOfType<Obstacle>(), o => o.transform.position.y > 300);
+			}
+		}
+
+		[Fact]
+		public void Escape_in_the_run_pauses_it_and_back_in_the_menu_asks_to_quit()
+		{
+			using (var p = Boot())
+			{
+				Farm(p);
+				Assert.Contains("windows: PausePanel", p.Do("wait 2", "key Escape", "wait 1", "screen"));
+				p.Do("click exitBtn", "wait 1", "click closeBtn", "wait 3", "click closeBtn", "wait 1");
+				Assert.Contains("\"Quit the game?\"", p.Do("key Escape", "wait 1", "screen"));
 			}
 		}
 
@@ -362,6 +422,18 @@ namespace BaRunner.Tests
 				Assert.Contains("Singlerecordnone", AchievementsManager.instance.ToJson()["completed"].ToString());
 				Assert.Contains("<RecordPopup>", screen);
 				Assert.Contains("AchievementsWindowShare", screen);
+			}
+		}
+
+		[Fact]
+		public void A_save_from_before_an_achievement_existed_still_completes_it()
+		{
+			using (var p = Boot())
+			{
+				AchievementsManager.instance.LoadFromSave(JObject.Parse("{ progress: { Singleinstallnone: 1 }, completed: [ 'Singleinstallnone' ] }"));
+				Farm(p);
+				p.Do("wait 12", "click closeBtn", "wait 0.5");
+				Assert.Contains("Singlerecordnone", AchievementsManager.instance.ToJson()["completed"].ToString());
 			}
 		}
 

@@ -63,7 +63,7 @@ namespace BaRunner.Tests
 		[Fact]
 		public void Online_boot_syncs_the_user_gives_gifts_and_tasks_and_shows_the_news()
 		{
-			var offers = JObject.Parse(@"{ news: [ { id: 7, title: 'Paris is open', buttonTitle: 'Go', target: 'link', url: 'https://news.example/paris', preview: 'news/7.png' } ],
+			var offers = JObject.Parse(@"{ news: [ { id: 7, title: 'Paris is open', text: 'Run under the Eiffel tower.', buttonTitle: 'Go', target: 'link', url: 'https://news.example/paris', preview: 'news/7.png' } ],
 				gifts: [ { type: 'hard', count: 5, value: 0 }, { type: 'skin', count: 1, value: 3 } ], tasks: { addLocation: [ { id: 2, score: 150 } ] } }");
 			using (var online = new Online(offers))
 			using (var p = new Play())
@@ -79,6 +79,7 @@ namespace BaRunner.Tests
 				log = p.Do("click playBtn", "wait 3", "screen");
 				Assert.Contains("windows: NewsWindow", log);
 				Assert.Contains("title \"Paris is open\"", log);
+				Assert.Contains("text \"Run under the Eiffel tower.\"", log);
 				Assert.Contains("GET static.example/barunner/news/7.png", log);
 			}
 		}
@@ -88,7 +89,11 @@ namespace BaRunner.Tests
 		{
 			var folder = Directory.CreateTempSubdirectory("barunner-library").FullName;
 			var streaming = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-			File.WriteAllText(Path.Combine(folder, "library.json"), File.ReadAllText(Path.Combine(streaming, "library.json")).Replace("\"Loading...\"", "\"Loading v2...\""));
+			var library = JObject.Parse(File.ReadAllText(Path.Combine(streaming, "library.json")).Replace("\"Loading...\"", "\"Loading v2...\""));
+			// A special event's distance quest (condition 3).
+			((JArray)library["quest"]).Add(JObject.Parse(@"{ id: 139, type: 'daily', title: 'Run 200 m in the event', picture: 'icons/quest_1.png',
+				condition: [ { id: 3, data: { value: 200, coins: true, cabbage: true } } ], drop: [ { id: 2, count: 1 } ] }"));
+			File.WriteAllText(Path.Combine(folder, "library.json"), library.ToString());
 			File.Copy(Path.Combine(streaming, "locale_ru.json"), Path.Combine(folder, "locale_ru.json"));
 			using (var online = new Online(null, 2, folder))
 			using (var p = new Play())
@@ -98,6 +103,7 @@ namespace BaRunner.Tests
 				Assert.Equal("2", SettingsManager.GetLibraryVersion());
 				Assert.Equal("Loading v2...", LocaleManager.instance.GetItem("loadingTitle"));
 				Assert.Contains("Loading v2...", File.ReadAllText(Path.Combine(p.Data, "Library", "Library.unity3d")));
+				Assert.True(((DistanceQuest)QuestLibrary.instance.GetItem(139)).isSpecialEvent);
 			}
 		}
 

@@ -16,6 +16,7 @@ namespace BaRunner.Tests
 		public void Dispose()
 		{
 			Environment.SetEnvironmentVariable("STANDIN_FRIENDS", null);
+			Environment.SetEnvironmentVariable("STANDIN_USER_LOCATION", null);
 			GoogleIAB.TestPays = false;
 		}
 
@@ -43,6 +44,20 @@ namespace BaRunner.Tests
 				Assert.Contains("barunner-" + platform + "/mobile.sync/", log);
 				Assert.Contains("\"platformId\":\"1001\"", log);
 				Assert.Contains("== scene MainMenuScene", GameHost.Screen());
+			}
+		}
+
+		[Fact]
+		public void A_profile_location_without_a_country_keeps_the_city_and_brings_the_friends()
+		{
+			Environment.SetEnvironmentVariable("STANDIN_USER_LOCATION", "Berlin");
+			using (new Online())
+			using (var p = new Play())
+			{
+				SignIn(p, "fbBtn");
+				Assert.Equal("Berlin", UserData.instance.city);
+				Assert.Equal("", UserData.instance.country);
+				Assert.Equal(new[] { "2002", "2003" }, FriendsManager.GetFriedsIDs());
 			}
 		}
 

@@ -99,7 +99,8 @@ public class BoostStateController : StateController
     public void ResetMainTransition()
     {
         float duration = lastDuration - processTime;
-        StartCoroutine(PerformTransition(duration ,lastPerformState, runtimeAction, runtimeTimeOutAction));
+        lastTransition = PerformTransition(duration ,lastPerformState, runtimeAction, runtimeTimeOutAction);
+        StartCoroutine(lastTransition);
     }
 
     public void PerformRuntimeActions()

@@ -84,7 +84,7 @@ public class FollowCamera : MonoBehaviour {
     {
         if (isPlayerReady)
         {
-            transform.position = new Vector3(0, Player.Contollers.character.transform.position.y + offset.y, -5);
+            transform.position = new Vector3(0, Player.Contollers.character.transform.position.y + offset.y, -5) + (isShake ? Random.insideUnitSphere * shakeForce : Vector3.zero);
         }
     }
 

@@ -58,8 +58,8 @@ public class Main : MonoBehaviour
                     if (quitGameWindowEnabled) {
                         return;
                     }
-                    quitGameWindowEnabled = true;
                     if (SceneManager.instance.scene != Scenes.LevelScene) {
+                        quitGameWindowEnabled = true;
                         WindowsDelegate.instance.ShowConfirm(
                         LocaleManager.instance.GetItem("confirmQuitTitle"),
                         LocaleManager.instance.GetItem("confirmQuitText"),

@@ -91,7 +91,7 @@ public class NotificationDelegate : MonoBehaviour
             if (dayWeek == "*") {
                 parsed = (dayMonth == "*") ? parsed.AddDays(DateTime.Now.Day - 1) : parsed.AddDays(double.Parse(dayMonth) - 1);
             } else {
-                parsed = parsed.AddDays(DateTime.Now.Day - 1 + Math.Abs(int.Parse(dayWeek) - (int)DateTime.Now.DayOfWeek));
+                parsed = parsed.AddDays(DateTime.Now.Day - 1 + (int.Parse(dayWeek) - (int)DateTime.Now.DayOfWeek + 7) % 7);
             }
             parsed = (hours == "*") ? parsed.AddHours(DateTime.Now.Hour) : parsed.AddHours(double.Parse(hours));
             parsed = (minutes == "*") ? parsed.AddMinutes(DateTime.Now.Minute) : parsed.AddMinutes(double.Parse(minutes));

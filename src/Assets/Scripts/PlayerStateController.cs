@@ -28,6 +28,9 @@ public class PlayerStateController : StateController
         }
         base.SetState(state);
 
+        if (currentState == PlayerState.Die)
+            resetFlag = false;
+
         if (onStateChange != null)
             onStateChange((PlayerState)((int)state));
     }

@@ -30,7 +30,7 @@ using UnityEngine;
         protected void Set(TPair pair)
         {
             if (list == null) list = new List<TPair>();
-            if (dict == null) dict = new Dictionary<TKey, TValue>();
+            if (dict == null) dict = ConvertListToDictionary(list);
             var item = ContainsKey(pair.Key);
             if (item != null)
             {
@@ -136,7 +136,7 @@ namespace ZalmeNex
             string value = input.ToString(format);
             if (!truncateZeroesAtEnd) return value;
             char[] chars = value.ToCharArray();
-            while (chars[chars.Length - 1] == '0' && chars[chars.Length - 1] != '.') {
+            while (value.IndexOf('.') >= 0 && chars[chars.Length - 1] == '0') {
                 char[] trimChars = new char[chars.Length - 1];
                 Array.Copy(chars, trimChars, chars.Length - 1);
                 chars = trimChars;
@@ -204,8 +204,7 @@ namespace ZalmeNex
 
         public static Dictionary<TKey, TValue> Shuffle<TKey, TValue>(this Dictionary<TKey, TValue> source)
         {
-            int random = UnityEngine.Random.Range(0, source.Keys.Count + 1);
-            return source.OrderBy(x => random)
+            return source.OrderBy(x => UnityEngine.Random.value)
                 .ToDictionary(item => item.Key, item => item.Value);
         }
 

@@ -32,6 +32,7 @@ public class UrlRequest : MonoBehaviour
 	)
 	{
 		ValidateRequestCallbacks(successCallback, failCallback);
+		if (failCallback == null) failCallback = delegate { };
 
 		try
 		{
@@ -90,7 +91,7 @@ public class UrlRequest : MonoBehaviour
 
 	protected static void ValidateRequestCallbacks(Action<string> successCallback, Action<string> failCallback)
 	{
-		if (successCallback == null || failCallback == null)
+		if (successCallback == null)
 		{
 			throw new NullReferenceException();
 		}

@@ -636,7 +636,7 @@ public class LevelController : MonoBehaviour
 
     public void ResumeGame(bool isResumeMusic = true, bool resetCounter = false, bool resetTransition = false)
     {
-        if (Player.Contollers.character.primaryBoost.currentState != Boosts.Types.None && resetTransition)
+        if (Player.Contollers.character.primaryBoost.currentState != Boosts.Types.None && (resetTransition || !resetCounter))
         {
             Player.Contollers.character.primaryBoost.ResetMainTransition();
         }
@@ -728,7 +728,7 @@ public class LevelController : MonoBehaviour
         {
             isSegmentShuffled = false;
             Debug.Log("GENERATE NEXT DIFFICULTY");
-            if (segmentSequence.Count > 1)
+            if (segmentSequence.FindLastIndex(s => s.Count > 0) > 0)
             {
                 segmentSequence.RemoveAt(0);
                 currentDifficulty.RemoveAt(0);

@@ -57,6 +57,7 @@ public class BotMovement : IMovable
 
     public void MoveHorizontal(Vector3 targetPos, float angle = 0f, float speedFactor = 100f) {
         if (!isLerping) {
+            lerpComplete = 0;
             currentPlayerPos = charRigidbody.position;
             targetPlayerPos = targetPos;
             targetAngle = angle;

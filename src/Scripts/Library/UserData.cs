@@ -293,6 +293,7 @@ public class NewsData
 {
     public int id;
     public string title;
+    public string text;
     public string buttonTitle;
     public string target;
     public string link;
@@ -302,6 +303,7 @@ public class NewsData
     {
         id = (int)token["id"];
         title = (string)token["title"];
+        text = (string)token["text"];
         buttonTitle = (string)token["buttonTitle"];
         target = (string)token["target"];
         link = (string)token["url"];

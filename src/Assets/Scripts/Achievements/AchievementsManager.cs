@@ -30,13 +30,11 @@ public class AchievementsManager : MonoBehaviour {
             }
         }
 
-        if (achievementsProgr.Count == 0) {
-            string condStr = string.Empty;
-            foreach (var item in AchievementsLibrary.instance.items) {
-                condStr = item.achievementCondition.toString;
-                if (!achievementsProgr.ContainsKey (condStr)) {
-                    achievementsProgr.Add (condStr, 0);
-                }
+        string condStr = string.Empty;
+        foreach (var item in AchievementsLibrary.instance.items) {
+            condStr = item.achievementCondition.toString;
+            if (!achievementsProgr.ContainsKey (condStr)) {
+                achievementsProgr.Add (condStr, 0);
             }
         }
         achievementsProgress = achievementsProgr;

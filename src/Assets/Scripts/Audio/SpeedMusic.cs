@@ -18,6 +18,7 @@ public class SpeedMusic : MonoBehaviour {
         if (SettingsManager.IsMusicEnable())
         {
             audioSource.Stop();
+            enabled = false;
             return;
         }
         else

@@ -53,7 +53,7 @@ public class QuestManager : MonoBehaviour
     public const int metersForCompleteDailyQuest = 100;
 
 	public static QuestManager instance;
-    private int tempForDailyCollect;
+    private Dictionary<QuestData, int> tempForDailyCollect = new Dictionary<QuestData, int>();
 	public Sprite levelQuestIcon;
     public List<QuestData> currentDailyQuests = new List<QuestData>();
 	public QuestData currentLevelQuest = new QuestData();
@@ -87,7 +87,7 @@ public class QuestManager : MonoBehaviour
 
     public void ResetTemp()
     {
-        tempForDailyCollect = 0;
+        tempForDailyCollect.Clear();
     }
     public void CheckNewQuestForDay()
     {
@@ -440,9 +440,11 @@ public class QuestManager : MonoBehaviour
 
             if (dictionary.ContainsKey(k))
             {
+                int temp;
+                tempForDailyCollect.TryGetValue(q, out temp);
                 q.value += dictionary[k];
-                q.value -= tempForDailyCollect;
-                tempForDailyCollect = dictionary[k];
+                q.value -= temp;
+                tempForDailyCollect[q] = dictionary[k];
             }
 
             if (q.value >= q.quest.value)
@@ -578,9 +580,9 @@ public class QuestManager : MonoBehaviour
             var time = DorbeVan.GetTimestamp() - questData.startTimeStamp;
             PFLogManager.Instance.AddQuests(questData.bQuest.isDailyQuest ? PFLogManager.QUEST_TYPE.DAILY : PFLogManager.QUEST_TYPE.LEVEL, questData.bQuest.id, 
                 time, questData.bQuest.drop.count);
-        }
 
-        AchievementsManager.instance.WriteAchievemetProgress("Quests", "perform", questData.bQuest.isDailyQuest ? "daily" : "level", string.Empty, 1);
+            AchievementsManager.instance.WriteAchievemetProgress("Quests", "perform", questData.bQuest.isDailyQuest ? "daily" : "level", string.Empty, 1);
+        }
 
 		questData.isCompleted = true;
 	}

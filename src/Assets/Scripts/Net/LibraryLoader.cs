@@ -555,6 +555,7 @@ public static class LibraryLoader
                         sdq.coins = (bool)data["coins"];
                         sdq.isSpecialEvent = true;
 
+                        ql.distanceQuests.Add(sdq);
                         break;
                     case 4:
                         ObstacleQuest oq = new ObstacleQuest();

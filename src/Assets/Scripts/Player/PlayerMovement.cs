@@ -71,7 +71,7 @@ public class PlayerMovement : IMovable {
 	}
 
 	public void MoveRight(float angle, bool force = false, bool multiListener = false) {
-		if (hasMoveInJump) return;
+		if (hasMoveInJump && !force) return;
 
 
 		if (Player.Contollers.character.movementState == MovementState.Right) {

@@ -85,7 +85,7 @@ public class TransportBotMovement : IMovable {
 		if (isLerping) {
 			lerpComplete += horizSpeed;
 			charTransform.position = Vector3.Lerp(new Vector3(currentPlayerPos.x, charRigidbody.position.y, 0.0f),
-										          new Vector3(targetPlayerPos.x, charRigidbody.position.y + currentFault, 0.0f),
+										          new Vector3(targetPlayerPos.x, charRigidbody.position.y + currentFault * horizSpeed / lerpComplete, 0.0f),
 										          lerpComplete);
 
 			charRigidbody.MoveRotation(targetAngle);

@@ -44,6 +44,7 @@ public class NewsWindow : Window
 		callback = (System.Action)completion[1];
 
 		title.text = data.title;
+		text.text = data.text;
 		buttonTitle.text = data.buttonTitle;
 		StartCoroutine(LoadPicture(data.pictureURL));
 	}

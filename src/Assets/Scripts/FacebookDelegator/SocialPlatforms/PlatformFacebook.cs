@@ -47,6 +47,10 @@ public class PlatformFacebook : PlatformBase
 		{
 			FB.Init(init);
 		}
+		else
+		{
+			init();
+		}
 	}
 
 	protected override void LogIn(System.Action successCallback = null, System.Action failCallback = null)
@@ -167,7 +171,7 @@ public class PlatformFacebook : PlatformBase
                 string location = (string)data["location"]["name"];
                 string[] loc = location.Split(',');
                 city = loc[0].Trim();
-                country = loc[1].Trim();
+                country = loc.Length > 1 ? loc[1].Trim() : string.Empty;
 			}
 
 			UserData.instance.country = country;
@@ -194,6 +198,12 @@ public class PlatformFacebook : PlatformBase
 
 	void FacebookGetAppFriendsCallback(FBResult result)
 	{
+		if(result.Error != null)
+		{
+			OnGetAppFriendsDone(new List<JToken>());
+			return;
+		}
+
         JToken data = JToken.Parse(result.Text);
 
         List<JToken> friendsData = new List<JToken>();
@@ -213,6 +223,15 @@ public class PlatformFacebook : PlatformBase
 			System.Action<FBResult> OnGet =
 					(FBResult res) =>
 					{
+							if(res.Error != null)
+							{
+									if(callback != null)
+									{
+											callback(new List<JToken>());
+									}
+									return;
+							}
+
 							JToken data = JToken.Parse(res.Text);
 
 							List<JToken> friendsData = new List<JToken>();

@@ -503,6 +503,10 @@ public class PlatformVK : PlatformBase
 				{
 					GetInviteFriends(OnFriendsGet);
 				}
+				else if(callback != null)
+				{
+					callback(false);
+				}
 			});
 	}
 
@@ -517,7 +521,7 @@ public class PlatformVK : PlatformBase
 
 		VKSDK.onRequestDone += OnGroupIsMemeberDone;
 
-		VKSDK.CallVKRequest("groups.isMember", new[] { "group_id", groupID, userID, SettingsManager.GetId(), "extended", "1"});
+		VKSDK.CallVKRequest("groups.isMember", new[] { "group_id", groupID, "user_id", userID, "extended", "1"});
 	}
 
 	void OnGroupIsMemeberDone(string response)

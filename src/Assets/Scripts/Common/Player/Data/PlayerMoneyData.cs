@@ -101,7 +101,6 @@ public class PlayerMoneyData
 
 	public bool SubtractMoney(Currency currency, int count)
 	{
-		QuestManager.instance.ReportAccumulateQuest (false, count);
 		if (currency == Currency.Coins && counts[PriceLibrary.CURRENCY[0]] >= count)
 		{
 			counts[PriceLibrary.CURRENCY[0]] -= count;
@@ -113,6 +112,7 @@ public class PlayerMoneyData
 			AchievementsManager.instance.WriteAchievemetProgress("Expense", "dollars", "none", string.Empty, count);
 		}
 		else return false;
+		QuestManager.instance.ReportAccumulateQuest (false, count);
 		
 		if (this.onMoneyChange != null) 
 		{

@@ -122,6 +122,8 @@ public class SkinShopItem : MonoBehaviour {
 
             List<string> glist = CELL.FindSkinRes(itemID);
 
+            if (lastBundleRequest != null) StopCoroutine(lastBundleRequest);
+            objList.Clear();
             foreach (string s in glist)
             {
                 objList.Add(s);

@@ -65,6 +65,7 @@ namespace Garmerel.Components.Animation
         {
             value = 1.0f;
             isShake = true;
+            enabled = true;
         }
 
         public void Pause()
