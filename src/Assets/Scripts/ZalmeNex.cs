@@ -204,7 +204,7 @@ namespace ZalmeNex
 
         public static Dictionary<TKey, TValue> Shuffle<TKey, TValue>(this Dictionary<TKey, TValue> source)
         {
-            return source.OrderBy(x => UnityEngine.Random.value)
+            return source.OrderBy(x => UnityEngine.Random.Range(0f, 1f))
                 .ToDictionary(item => item.Key, item => item.Value);
         }
 
