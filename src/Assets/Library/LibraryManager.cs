@@ -1,5 +1,5 @@
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using Garmerel.Server;
 using System;
 using System.Collections;
@@ -132,10 +132,10 @@ public class LibraryManager : MonoBehaviour
 		{
 			Debug.Log("Library update. New version: " + newVersion);
 			var www = new WWW(libraryURL);
-			int timestamp = DorbeVan.GetTimestamp();
+			int timestamp = Helpers.GetTimestamp();
 			while (!www.isDone)
 			{
-				int delay = DorbeVan.GetTimestamp() - timestamp;
+				int delay = Helpers.GetTimestamp() - timestamp;
 				if (delay > 10)
 				{
 					www.Dispose();

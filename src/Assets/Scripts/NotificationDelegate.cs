@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using ZalmeNex;
+using Utilities;
 
 
 public class NotificationDelegate : MonoBehaviour
@@ -97,13 +97,13 @@ public class NotificationDelegate : MonoBehaviour
             parsed = (minutes == "*") ? parsed.AddMinutes(DateTime.Now.Minute) : parsed.AddMinutes(double.Parse(minutes));
             parsed = (seconds == "*") ? parsed.AddSeconds(DateTime.Now.Second) : parsed.AddSeconds(double.Parse(seconds));
 
-            timestamp = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
+            timestamp = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
 
             if (timestamp < 0) {
                 if (month == "*" && dayWeek == "*" && dayMonth == "*") {
                     parsed = parsed.AddDays(1);
                 }
-                timestamp = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
+                timestamp = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
             }
 
             if (timestamp > 0) {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalmeNex;
+using Utilities;
 using Garmerel;
 using Garmerel.Components.Animation;
 using Garmerel.Constants;

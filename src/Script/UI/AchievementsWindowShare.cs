@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ZalmeNex;
+using Utilities;
 using Garmerel.UI;
 
 public class AchievementsWindowShare : Window {

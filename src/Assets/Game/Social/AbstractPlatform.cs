@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using Garmerel.Server;
 using UnityEngine;
 
@@ -163,7 +163,7 @@ public abstract class PlatformBase : IPlatform
 		}
 
 		UserData.instance.serverTimestamp = (double)systemData["time"];
-		UserData.instance.serverDeltaTime = UserData.instance.serverTimestamp - DorbeVan.GetTimestamp();
+		UserData.instance.serverDeltaTime = UserData.instance.serverTimestamp - Helpers.GetTimestamp();
 		UserData.instance.Init();
 		if (UserData.HasLocalCopy())
 		{

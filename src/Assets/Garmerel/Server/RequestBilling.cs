@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using ZalmeNex;
+using Utilities;
 using Newtonsoft.Json.Linq;
 using UnityEngine.SceneManagement;
 using System.Security.Cryptography;

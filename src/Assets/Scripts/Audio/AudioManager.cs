@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZalmeNex;
+using Utilities;
 
 public class AudioManager : MonoBehaviour
 {

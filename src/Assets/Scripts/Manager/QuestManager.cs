@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Garmerel.UI;
-using ZalmeNex;
+using Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -163,7 +163,7 @@ public class QuestManager : MonoBehaviour
             }
 
             var quest = QuestData.CreateQuestData(libQeust);
-            quest.startTimeStamp = DorbeVan.GetTimestamp();
+            quest.startTimeStamp = Helpers.GetTimestamp();
             currentDailyQuests.Add(quest);
         }
     }
@@ -193,7 +193,7 @@ public class QuestManager : MonoBehaviour
         }
 
         var quest = QuestData.CreateQuestData(libQeust);
-        quest.startTimeStamp = DorbeVan.GetTimestamp();
+        quest.startTimeStamp = Helpers.GetTimestamp();
         currentLevelQuest    = quest;
     }
 
@@ -577,7 +577,7 @@ public class QuestManager : MonoBehaviour
                 AchievementsManager.instance.WriteAchievemetProgress("Quests", "collect", "level", string.Empty, questData.bQuest.drop.count);
             }
 
-            var time = DorbeVan.GetTimestamp() - questData.startTimeStamp;
+            var time = Helpers.GetTimestamp() - questData.startTimeStamp;
             PFLogManager.Instance.AddQuests(questData.bQuest.isDailyQuest ? PFLogManager.QUEST_TYPE.DAILY : PFLogManager.QUEST_TYPE.LEVEL, questData.bQuest.id, 
                 time, questData.bQuest.drop.count);
 

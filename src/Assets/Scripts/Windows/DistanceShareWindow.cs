@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Garmerel.UI;
 using Garmerel.Utils;
-using ZalmeNex;
+using Utilities;
 
 public class DistanceShareWindow : Window
 {
@@ -32,14 +32,14 @@ public class DistanceShareWindow : Window
 
 		if (UserData.instance.lastShowRateApp == 0)
 		{
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
 		}
 
-		int currentTime = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
+		int currentTime = Helpers.GetTimestamp() - UserData.instance.lastShowRateApp;
 		
         if (Controls.instance.needShowRate && !UserData.instance.isRated && (currentTime > Controls.instance.rateAppTimeout))
         {
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
 
 			WindowsDelegate.instance.ShowRate(() => {
 				UserData.instance.Save();

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Garmerel.UI;
-using ZalmeNex;
+using Utilities;
 
 public class FirstPlaceShareWindow : Window
 {

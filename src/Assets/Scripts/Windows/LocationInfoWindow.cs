@@ -8,7 +8,7 @@ using System;
 
 using Newtonsoft.Json.Linq;
 
-using ZalmeNex;
+using Utilities;
 
 using Garmerel.UI;
 using Garmerel.Utils;

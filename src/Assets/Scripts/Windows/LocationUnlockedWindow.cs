@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using ZalmeNex;
+using Utilities;
 
 using Garmerel.UI;
 using Garmerel.Utils;
@@ -93,13 +93,13 @@ public class LocationUnlockedWindow : Window
 		Debug.Log("TryShowRateApp");
 		
 		if (UserData.instance.lastShowRateApp == 0)
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
 		
-		int curTime = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
+		int curTime = Helpers.GetTimestamp() - UserData.instance.lastShowRateApp;
 		
 		if (Controls.instance.needShowRate && !UserData.instance.isRated && curTime > Controls.instance.rateAppTimeout)
 		{
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
 			
 			WindowsDelegate.instance.ShowRate(() => 
 			{

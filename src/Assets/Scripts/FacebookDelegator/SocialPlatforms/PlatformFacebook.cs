@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Facebook;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using UnityEngine;
 
 public class PlatformFacebook : PlatformBase

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using UnityEngine;
 
 public class PlatformVK : PlatformBase

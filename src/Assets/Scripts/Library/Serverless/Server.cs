@@ -73,7 +73,7 @@ namespace Garmerel.Server
             query.Add("platform_id", SystemInfo.deviceUniqueIdentifier);
             Debug.Log("Platform id: " + SystemInfo.deviceUniqueIdentifier);
             query.Add ("v", "4");
-            query.Add("time", ZalmeNex.DorbeVan.GetTimestamp().ToString());
+            query.Add("time", Utilities.Helpers.GetTimestamp().ToString());
 
             string platform = "\"platformId\":\"" + SettingsManager.GetId() + "\"";
 			string libver = "\"libver\":" + (Debug.isDebugBuild ? "\"try\"" : "\"\"");
@@ -186,11 +186,11 @@ namespace Garmerel.Server
 
         private IEnumerator WWWCoroutine(WWW www, RequestState requestState)
         {
-            int timestamp = ZalmeNex.DorbeVan.GetTimestamp();
+            int timestamp = Utilities.Helpers.GetTimestamp();
 
             while (!www.isDone)
             {
-                int time = ZalmeNex.DorbeVan.GetTimestamp() - timestamp;
+                int time = Utilities.Helpers.GetTimestamp() - timestamp;
                 if (time > responseTimeout / 1000)
                 {
                     www.Dispose();

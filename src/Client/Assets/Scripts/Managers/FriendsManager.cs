@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 
 public class FriendsManager
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Garmerel.UI;
-using ZalmeNex;
+using Utilities;
 
 using Facebook;
 using Garmerel.Server;
@@ -101,11 +101,11 @@ public class ResultWindow : Window
 	{
 		Debug.Log("TryShowRateApp");
 		if (UserData.instance.lastShowRateApp == 0)
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
-		var delta = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
+		var delta = Helpers.GetTimestamp() - UserData.instance.lastShowRateApp;
 	 	if (Controls.instance.needShowRate && !UserData.instance.isRated && delta > Controls.instance.rateAppTimeout)
 		{
-			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
+			UserData.instance.lastShowRateApp = Helpers.GetTimestamp();
 			WindowsDelegate.instance.ShowRate(()=>{UserData.instance.Save();});
 		}	
 	}

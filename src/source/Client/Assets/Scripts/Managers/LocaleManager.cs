@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using System.Linq;
 
 public class LocaleManager

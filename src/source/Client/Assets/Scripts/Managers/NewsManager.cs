@@ -2,7 +2,7 @@ using UnityEngine;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System;
-using ZalmeNex;
+using Utilities;
 
 public class NewsManager
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using Newtonsoft.Json.Linq;
-using ZalmeNex;
+using Utilities;
 using System.IO;
 using Garmerel.Server;
 using System.Linq;
@@ -314,8 +314,8 @@ public class PFLogManager : MonoBehaviour
         {
             return DateTime.Now;
         }
-        var timestamp = DorbeVan.GetTimestamp() + UserData.instance.serverDeltaTime;
-        var datetime = DorbeVan.TimestampToDateTime(timestamp);
+        var timestamp = Helpers.GetTimestamp() + UserData.instance.serverDeltaTime;
+        var datetime = Helpers.TimestampToDateTime(timestamp);
         return datetime;
     }    
 }

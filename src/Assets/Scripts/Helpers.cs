@@ -125,9 +125,9 @@ using UnityEngine;
         }
     }
 
-namespace ZalmeNex
+namespace Utilities
 {
-    public static class DorbeVan
+    public static class Helpers
     {
         public static System.DateTime UNIX_EPOCH = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 
