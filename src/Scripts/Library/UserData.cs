@@ -99,27 +99,27 @@ public class LevelStatistics
 
     void CheckObstacle(Obstacle obstacle)
     {
-        string lable = string.Empty;
+        string key = string.Empty;
 
         if (obstacle.properties.isMovable)
         {
-            lable += "moving";
+            key += "moving";
         }
         else if (obstacle.properties.isBreakable)
         {
-            lable += "destroyable";
+            key += "destroyable";
             AchievementsManager.instance.WriteAchievemetProgress("Obstacle", "destruction", "destroyable");
         }
         else
         {
-            lable += "undestroyable";
+            key += "undestroyable";
         }
 
         PlayerStateController state = Player.Contollers.state;
 
         if(state.currentState == PlayerState.Jump)
         {
-            lable += "jump";
+            key += "jump";
 
             if (obstacle.properties.isJumpable)
             {
@@ -139,7 +139,7 @@ public class LevelStatistics
                 {
                 	if(Player.Contollers.character.primaryBoost.currentState == BoostState.Special)
                 	{
-                        lable += "destruction";
+                        key += "destruction";
                         AchievementsManager.instance.WriteAchievemetProgress("Obstacle", "destruction", "undestroyable");
                         LevelStatistics.Instance.ResetWithoutObstacleDistance();
                     }
@@ -149,11 +149,11 @@ public class LevelStatistics
 	                    {
 	                        if (!obstacle.properties.isBreakable)
 	                        {
-	                            lable += "dodge";
+	                            key += "dodge";
 	                        }
 	                        else
 	                        {
-	                            lable += "destruction";
+	                            key += "destruction";
 	                        }
 	                        LevelStatistics.Instance.ResetWithoutObstacleDistance();
 	                    }
@@ -161,26 +161,26 @@ public class LevelStatistics
                 }
                 else
                 {
-                    lable += "destruction";
+                    key += "destruction";
                     LevelStatistics.Instance.ResetWithoutObstacleDistance();
                 }
             }
             else
             {
-                lable += "destruction";
+                key += "destruction";
                 LevelStatistics.Instance.ResetWithoutObstacleDistance();
             }
         }
 
-        lable += obstacle.id;
+        key += obstacle.id;
 
-        if(!obstaclesActionsCount.ContainsKey(lable))
+        if(!obstaclesActionsCount.ContainsKey(key))
         {
-            obstaclesActionsCount.Add(lable, 1);
+            obstaclesActionsCount.Add(key, 1);
         }
         else
         {
-            obstaclesActionsCount[lable]++;
+            obstaclesActionsCount[key]++;
         }
 
         QuestManager.instance.ReportObstacleQuest(obstaclesActionsCount);
@@ -190,15 +190,15 @@ public class LevelStatistics
     void CheckCoin(Coint coin)
     {
         ResetWithoutCoinsDistance();
-        string lable = "coins";
+        string key = "coins";
 
-        if (!collectCounts.ContainsKey(lable))
+        if (!collectCounts.ContainsKey(key))
         {
-            collectCounts.Add(lable, 1);
+            collectCounts.Add(key, 1);
         }
         else
         {
-            collectCounts[lable]++;
+            collectCounts[key]++;
         }
 
         QuestManager.instance.ReportCollectQuest(collectCounts);
@@ -209,15 +209,15 @@ public class LevelStatistics
     void CheckCabbage(Cabage cabbage)
     {
         ResetWithoutCabbageDistance();
-        string lable = "cabbage";
+        string key = "cabbage";
 
-        if (!collectCounts.ContainsKey(lable))
+        if (!collectCounts.ContainsKey(key))
         {
-            collectCounts.Add(lable, 1);
+            collectCounts.Add(key, 1);
         }
         else
         {
-            collectCounts[lable]++;
+            collectCounts[key]++;
         }
 
         QuestManager.instance.ReportCollectQuest(collectCounts);
@@ -226,17 +226,17 @@ public class LevelStatistics
 
 	void CheckBoost(Boost boost)
 	{
-		string lable = "boost" + boost.id.ToString();
+		string key = "boost" + boost.id.ToString();
 		
-		if (!collectCounts.ContainsKey(lable))
+		if (!collectCounts.ContainsKey(key))
 		{
-			collectCounts.Add(lable, 1);
+			collectCounts.Add(key, 1);
 		}
 		else
 		{
-			collectCounts[lable]++;
+			collectCounts[key]++;
 		}
-        Debug.Log("boost is reported " + lable);
+        Debug.Log("boost is reported " + key);
 		QuestManager.instance.ReportCollectQuest(collectCounts);
 		AchievementsManager.instance.WriteAchievemetProgress("Collect", "boost", "none");
 	}
@@ -284,7 +284,7 @@ public class LevelStatistics
     public void Reset()
     {
         Player.Contollers.character.OnTriggerEnter -= OnPlayerTriggerEnter;
-        QuestManager.instance.ResetTemp();
+        QuestManager.instance.ResetDailyCollectCounts();
         instance = null;
     }
 }

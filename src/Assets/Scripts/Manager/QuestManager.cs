@@ -53,7 +53,7 @@ public class QuestManager : MonoBehaviour
     public const int metersForCompleteDailyQuest = 100;
 
 	public static QuestManager instance;
-    private Dictionary<QuestData, int> tempForDailyCollect = new Dictionary<QuestData, int>();
+    private Dictionary<QuestData, int> lastDailyCollectCounts = new Dictionary<QuestData, int>();
 	public Sprite levelQuestIcon;
     public List<QuestData> currentDailyQuests = new List<QuestData>();
 	public QuestData currentLevelQuest = new QuestData();
@@ -61,8 +61,6 @@ public class QuestManager : MonoBehaviour
 
     private int tutorialQuestDrop = 400;
     private int tutorialQuestID = 1;
-
-    private static Action ob;
 
     private void Awake()
     {
@@ -85,9 +83,9 @@ public class QuestManager : MonoBehaviour
         return null;
     }
 
-    public void ResetTemp()
+    public void ResetDailyCollectCounts()
     {
-        tempForDailyCollect.Clear();
+        lastDailyCollectCounts.Clear();
     }
     public void CheckNewQuestForDay()
     {
@@ -142,27 +140,27 @@ public class QuestManager : MonoBehaviour
         {
             bool available = false;
             int  count     = 0;
-            var libQeust = QuestLibrary.instance.GetRandomItem(true);
+            var libQuest = QuestLibrary.instance.GetRandomItem(true);
             
             while (!available && count < 50)
             {
-                if (!(libQeust is ObstacleQuest))
+                if (!(libQuest is ObstacleQuest))
                 {
                     available = true;
                 }
-                else if ((libQeust as ObstacleQuest).locationID <= UserData.instance.locations.GetLastAvailable())
+                else if ((libQuest as ObstacleQuest).locationID <= UserData.instance.locations.GetLastAvailable())
                 {
                     available = true;
                 }
                 else
                 {
-                    libQeust = QuestLibrary.instance.GetRandomItem(true);
+                    libQuest = QuestLibrary.instance.GetRandomItem(true);
                 }
 
                 count++;
             }
 
-            var quest = QuestData.CreateQuestData(libQeust);
+            var quest = QuestData.CreateQuestData(libQuest);
             quest.startTimeStamp = Helpers.GetTimestamp();
             currentDailyQuests.Add(quest);
         }
@@ -172,27 +170,27 @@ public class QuestManager : MonoBehaviour
     {
         bool available = false;
         int  count     = 0;
-        var libQeust = QuestLibrary.instance.GetRandomItem(false);
+        var libQuest = QuestLibrary.instance.GetRandomItem(false);
         
         while (!available && count < 50)
         {
-            if (!(libQeust is ObstacleQuest))
+            if (!(libQuest is ObstacleQuest))
             {
                 available = true;
             }
-            else if ((libQeust as ObstacleQuest).locationID <= UserData.instance.locations.GetLastAvailable())
+            else if ((libQuest as ObstacleQuest).locationID <= UserData.instance.locations.GetLastAvailable())
             {
                 available = true;
             }
             else
             {
-                libQeust = QuestLibrary.instance.GetRandomItem(false);
+                libQuest = QuestLibrary.instance.GetRandomItem(false);
             }
 
             count++;
         }
 
-        var quest = QuestData.CreateQuestData(libQeust);
+        var quest = QuestData.CreateQuestData(libQuest);
         quest.startTimeStamp = Helpers.GetTimestamp();
         currentLevelQuest    = quest;
     }
@@ -440,11 +438,11 @@ public class QuestManager : MonoBehaviour
 
             if (dictionary.ContainsKey(k))
             {
-                int temp;
-                tempForDailyCollect.TryGetValue(q, out temp);
+                int lastCount;
+                lastDailyCollectCounts.TryGetValue(q, out lastCount);
                 q.value += dictionary[k];
-                q.value -= temp;
-                tempForDailyCollect[q] = dictionary[k];
+                q.value -= lastCount;
+                lastDailyCollectCounts[q] = dictionary[k];
             }
 
             if (q.value >= q.quest.value)
