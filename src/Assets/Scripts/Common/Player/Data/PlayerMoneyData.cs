@@ -29,8 +29,8 @@ public class PlayerMoneyData
 
 	public void LoadFromSave(JToken source)
 	{
-		JObject rss = JObject.Parse (source.ToString ());
-		foreach(KeyValuePair<string, JToken> data in rss)
+		JObject json = JObject.Parse (source.ToString ());
+		foreach(KeyValuePair<string, JToken> data in json)
 		{
 			int value = Convert.ToInt32(data.Value);
 			this.counts[data.Key] = value;
@@ -124,14 +124,14 @@ public class PlayerMoneyData
 
 	public JObject ToJson()
 	{
-		JObject openWith = new JObject();
+		JObject json = new JObject();
 		foreach (var currency in this.counts)
 		{
 			string key = currency.Key.ToString();
 			string value = currency.Value.ToString();
 
-			openWith.Add(key, value);
+			json.Add(key, value);
 		}
-		return openWith;
+		return json;
 	}
 }

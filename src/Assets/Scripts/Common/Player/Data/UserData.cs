@@ -43,7 +43,6 @@ public class UserData
 	/*****************Singletton part**********************/
 	private static readonly UserData _instance = new UserData();
 	private static JObject dataJson = null;
-	private static Dictionary<string, int> ns;
 	
 
 	public static UserData instance {
@@ -74,10 +73,10 @@ public class UserData
         var userId = SettingsManager.GetId();
 		string info = PlayerPrefs.GetString(platform + "_" + userId);
 
-		JObject rss = JObject.Parse (info);
+		JObject json = JObject.Parse (info);
 
 		//Parse data
-		ParseData (rss);
+		ParseData (json);
 	}
 
 	// Загрузка пользователей при старте
@@ -357,9 +356,9 @@ public class UserData
 	{
 		if (dataJson == null) { return string.Empty;}
 		JToken token = dataJson["money"];
-		JObject rss = JObject.Parse (token.ToString ());
+		JObject json = JObject.Parse (token.ToString ());
 		JObject result = new JObject();
-		foreach(KeyValuePair<string, JToken> data in rss)
+		foreach(KeyValuePair<string, JToken> data in json)
 		{
 			result.Add(data.Key, data.Value);
 		}
@@ -370,9 +369,9 @@ public class UserData
 	{
 		if (dataJson == null) { return string.Empty;}
 		JToken token = dataJson["boosts"];
-		JObject rss = JObject.Parse (token.ToString ());
+		JObject json = JObject.Parse (token.ToString ());
 		JObject result = new JObject();
-		foreach(KeyValuePair<string, JToken> data in rss)
+		foreach(KeyValuePair<string, JToken> data in json)
 		{
 			result.Add(data.Key, data.Value);
 		}
@@ -389,9 +388,9 @@ public class UserData
 	{
 		if (dataJson == null) { return string.Empty;}
 		JToken token = dataJson["buffs"];
-		JObject rss = JObject.Parse (token.ToString ());
+		JObject json = JObject.Parse (token.ToString ());
 		JObject result = new JObject();
-		foreach(KeyValuePair<string, JToken> data in rss)
+		foreach(KeyValuePair<string, JToken> data in json)
 		{
 			result.Add(data.Key, data.Value);
 		}
@@ -402,16 +401,16 @@ public class UserData
 	{
 		if (dataJson == null) { return string.Empty;}
 		JToken token = dataJson["locations"]["records"];
-		JObject rss = JObject.Parse (token.ToString ());
-		JArray openWith = new JArray();
-		foreach(KeyValuePair<string, JToken> data in rss)
+		JObject json = JObject.Parse (token.ToString ());
+		JArray records = new JArray();
+		foreach(KeyValuePair<string, JToken> data in json)
 		{
-			JObject tempObject = new JObject();
-			tempObject.Add("id", data.Key);
-			tempObject.Add("score", data.Value);
-			openWith.Add(tempObject);
+			JObject record = new JObject();
+			record.Add("id", data.Key);
+			record.Add("score", data.Value);
+			records.Add(record);
 		}
-		return openWith.ToString ();
+		return records.ToString ();
 	}
 
 	public static string LastLocationForSync()
@@ -448,9 +447,9 @@ public class UserData
     {
         if (dataJson == null) { return string.Empty; }
         JToken token = dataJson["locations"]["records"];
-        JObject rss = JObject.Parse(token.ToString());
+        JObject json = JObject.Parse(token.ToString());
         int starsCount = 0;
-        foreach (KeyValuePair<string, JToken> data in rss)
+        foreach (KeyValuePair<string, JToken> data in json)
         {
             starsCount += (int)data.Value;
         }
