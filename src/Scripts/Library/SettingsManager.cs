@@ -103,22 +103,20 @@ public class SettingsManager : MonoBehaviour {
 
 	static string[] SplitSettingData(string settingData)
 	{
-		string[] expExtraSettings = settingData.Split(' ');
-		return expExtraSettings;
+		return settingData.Split(' ');
 	}
 
 	static string ParseSettingName(string settingData)
 	{
-		string[] expExtraSettings = SplitSettingData(settingData);
-		return expExtraSettings[0];
+		return SplitSettingData(settingData)[0];
 	}
 
 	static string ParseSettingValue(string settingData)
 	{
-		string[] expExtraSettings = SplitSettingData(settingData);
-		if (expExtraSettings.Length == 2)
+		string[] settingParts = SplitSettingData(settingData);
+		if (settingParts.Length == 2)
 		{
-			return expExtraSettings[1];
+			return settingParts[1];
 		}
 		return string.Empty;
 	}
@@ -178,8 +176,7 @@ public class SettingsManager : MonoBehaviour {
 	{
 		if (platform == string.Empty)
 		{
-			string platformString = GetSettingValue(SETTINGS.platform);
-			platform = platformString;
+			platform = GetSettingValue(SETTINGS.platform);
 		}
 		return platform;
 	}
@@ -188,8 +185,7 @@ public class SettingsManager : MonoBehaviour {
 	{
 		if (id == string.Empty)
 		{
-			string idString = GetSettingValue(SETTINGS.id);
-			id = idString;
+			id = GetSettingValue(SETTINGS.id);
 		}
 		return id;
 	}
@@ -210,8 +206,7 @@ public class SettingsManager : MonoBehaviour {
 	{
 		if (language == string.Empty)
 		{
-			string lang = GetSettingValue(SETTINGS.lang);
-			language = lang;
+			language = GetSettingValue(SETTINGS.lang);
 		}
 		return language;
 	}
@@ -240,8 +235,7 @@ public class SettingsManager : MonoBehaviour {
 	{
 		if (libVer == string.Empty)
 		{
-			string version = GetSettingValue(SETTINGS.libraryVersion);
-			libVer = version;
+			libVer = GetSettingValue(SETTINGS.libraryVersion);
 		}
 		return libVer;
 	}

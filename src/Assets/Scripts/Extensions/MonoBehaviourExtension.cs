@@ -12,13 +12,13 @@ namespace UnityEngine {
 
             yield return new WaitForSeconds(delay);
 
-            Type instance = behaviour.GetType();
-            MethodInfo mthd = instance.GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
-            if (mthd == null)
-                mthd = instance.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
-            if (mthd == null)
+            Type type = behaviour.GetType();
+            MethodInfo methodInfo = type.GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
+            if (methodInfo == null)
+                methodInfo = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
+            if (methodInfo == null)
                 throw new Exception("Method " + method + " not found!");
-            mthd.Invoke(behaviour, options);
+            methodInfo.Invoke(behaviour, options);
         }
 
         public static void Invoke(this MonoBehaviour behaviour, float delay, Action method) {

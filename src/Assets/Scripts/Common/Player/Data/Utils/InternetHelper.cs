@@ -17,15 +17,15 @@ public class InternetHelper : MonoBehaviour
             return false;
         }
 
-        string s = string.Empty;
+        string answer = string.Empty;
         var request = (HttpWebRequest)WebRequest.Create(url);
         request.Timeout = 5000;
         try
         {
             using (var response = (HttpWebResponse)request.GetResponse())
             {
-                bool res = ((int)response.StatusCode < 299) && ((int)response.StatusCode >= 200);
-                if (res)
+                bool isSuccess = ((int)response.StatusCode < 299) && ((int)response.StatusCode >= 200);
+                if (isSuccess)
                 {
                     using (System.IO.StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
                     {
@@ -33,9 +33,9 @@ public class InternetHelper : MonoBehaviour
                         reader.Read(buffer, 0, buffer.Length);
                         foreach (var el in buffer)
                         {
-                            s += el;
+                            answer += el;
                         }
-                        if (s.Contains("OK"))
+                        if (answer.Contains("OK"))
                         {
                             return true;
                         }
