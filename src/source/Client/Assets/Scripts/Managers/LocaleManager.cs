@@ -111,8 +111,7 @@ public class LocaleManager
 			Debug.LogWarning("String is null or empty");
 			return string.Empty;
 		}
-        var res = str.First();
-		return res.ToString().ToUpper() + str.Substring(1);
+		return str.First().ToString().ToUpper() + str.Substring(1);
 	}
 
 	

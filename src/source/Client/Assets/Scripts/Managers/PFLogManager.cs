@@ -51,7 +51,7 @@ public class PFLogManager : MonoBehaviour
 
 	private static string PATH = string.Empty;
 
-	private JArray jarr = new JArray();
+	private JArray tables = new JArray();
 
 	void Awake()
 	{
@@ -78,30 +78,29 @@ public class PFLogManager : MonoBehaviour
 
 		Debug.Log("LOG SEND");
 
-		var arr = new JArray();
-		arr = ReadFromFile();
+		var saved = ReadFromFile();
 
-		if (jarr.Count > 0)
+		if (tables.Count > 0)
 		{
-			arr = new JArray(arr.Concat(jarr));
+			saved = new JArray(saved.Concat(tables));
 		}
 
-		jarr = arr;
+		tables = saved;
 
 		if (!InternetHelper.Available())
 		{
-			if (jarr.Count > MAX_TABLES)
+			if (tables.Count > MAX_TABLES)
 			{
-				jarr = new JArray(jarr.Skip(jarr.Count - MAX_TABLES).Take(MAX_TABLES));
+				tables = new JArray(tables.Skip(tables.Count - MAX_TABLES).Take(MAX_TABLES));
 			}
 			WriteToFile();
 			return;
 		}
 
-		if (jarr.Count > 0)
+		if (tables.Count > 0)
 		{
-			RequestLog.Default(jarr.ToString(), null);
-			jarr = new JArray();
+			RequestLog.Default(tables.ToString(), null);
+			tables = new JArray();
 		}
 	}
 
@@ -251,11 +250,11 @@ public class PFLogManager : MonoBehaviour
 
 	private void AddToList(JObject table)
 	{
-		if (jarr.Count >= MAX_TABLES)
+		if (tables.Count >= MAX_TABLES)
 		{
-			jarr.RemoveAt(0);
+			tables.RemoveAt(0);
 		}
-		jarr.Add(table);
+		tables.Add(table);
 	}
 
 	private void WriteToFile()
@@ -266,8 +265,8 @@ public class PFLogManager : MonoBehaviour
 			{
 				File.Create(PATH).Close();
 			}
-			File.WriteAllText(PATH, jarr.ToString());
-			jarr = new JArray();
+			File.WriteAllText(PATH, tables.ToString());
+			tables = new JArray();
 		}
 		catch
 		{
@@ -276,12 +275,12 @@ public class PFLogManager : MonoBehaviour
 
 	private JArray ReadFromFile()
 	{
-		var jarr = new JArray();
+		var saved = new JArray();
 		try
 		{
 			if (File.Exists(PATH))
 			{
-				jarr = JArray.Parse(File.ReadAllText(PATH));
+				saved = JArray.Parse(File.ReadAllText(PATH));
 				CleanupFile();
 			}
 		}
@@ -289,7 +288,7 @@ public class PFLogManager : MonoBehaviour
 		{
 			CleanupFile();
 		}
-		return jarr;
+		return saved;
 	}
 
 	private void CleanupFile()
@@ -315,7 +314,6 @@ public class PFLogManager : MonoBehaviour
             return DateTime.Now;
         }
         var timestamp = Helpers.GetTimestamp() + UserData.instance.serverDeltaTime;
-        var datetime = Helpers.TimestampToDateTime(timestamp);
-        return datetime;
+        return Helpers.TimestampToDateTime(timestamp);
     }    
 }
