@@ -159,7 +159,7 @@ namespace Utilities
         }
 
         public static float Pow(this float input, int n) {
-            return Mathf.Pow(input, (float)n);
+            return Mathf.Pow(input, n);
         }
 
         public static Vector3 Round(this Vector3 input) {

@@ -84,8 +84,8 @@ public static class LibraryLoader
         library.controls.VKGroup = (string)source["VKGroup"];
         library.controls.VKGroupID = (string)source["VKGroupID"];
 
-        foreach (JToken htim in source["happyTime"])
-            library.controls.happyTime.Add((string)htim);
+        foreach (JToken happyTime in source["happyTime"])
+            library.controls.happyTime.Add((string)happyTime);
 
         library.controls.logAvailable = (bool)source["logAvailable"];
     }
@@ -404,9 +404,6 @@ public static class LibraryLoader
 
                 SArray bo = new SArray();
 
-                co = new SArray();
-                bo = new SArray();
-
                 for (int h = 0; h < 6; h++)
                 {
                     for (int w = 0; w < 3; w++)
@@ -449,9 +446,6 @@ public static class LibraryLoader
             SArray co = new SArray();
 
             SArray bo = new SArray();
-
-            co = new SArray();
-            bo = new SArray();
 
             t.width = (int)s["block"]["size"]["width"];
             t.height = (int)s["block"]["size"]["height"];

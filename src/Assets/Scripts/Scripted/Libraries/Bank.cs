@@ -26,12 +26,11 @@ public class BankLibrary : BaseLibrary
 
     public BankLibItem GetByIdentifier(string identifier)
     {
-        foreach (BaseLibItem item in items)
+        foreach (BankLibItem item in items)
         {
-            BankLibItem item2 = (BankLibItem)item;
-            if (item2.identifier == identifier)
+            if (item.identifier == identifier)
             {
-                return item2;
+                return item;
             }
         }
         return null;
@@ -40,12 +39,11 @@ public class BankLibrary : BaseLibrary
     public List<BankLibItem> GetCurrancyCoins()
     {
         List<BankLibItem> result = new List<BankLibItem>();
-        foreach (BaseLibItem item in items)
+        foreach (BankLibItem item in items)
         {
-            BankLibItem item2 = (BankLibItem)item;
-            if (item2.currency == 1)
+            if (item.currency == 1)
             {
-                result.Add(item2);
+                result.Add(item);
             }
         }
         result.Sort(delegate (BankLibItem a, BankLibItem b) {
@@ -57,12 +55,11 @@ public class BankLibrary : BaseLibrary
     public List<BankLibItem> GetCurrancyBucks()
     {
         List<BankLibItem> result = new List<BankLibItem>();
-        foreach (BaseLibItem item in items)
+        foreach (BankLibItem item in items)
         {
-            BankLibItem item2 = (BankLibItem)item;
-            if (item2.currency == 2)
+            if (item.currency == 2)
             {
-                result.Add(item2);
+                result.Add(item);
             }
         }
         result.Sort(delegate (BankLibItem a, BankLibItem b)
