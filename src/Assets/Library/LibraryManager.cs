@@ -50,10 +50,9 @@ public class LibraryManager : MonoBehaviour
 	private IEnumerator CopyFromStreamingAssets()
 	{
 		Debug.Log("CopyFromStreamingAssets");
-		string path = string.Empty;
 		string platform = "and";
 		
-		path = Application.streamingAssetsPath + "/Library_" + platform + ".unity3d";
+		string path = Application.streamingAssetsPath + "/Library_" + platform + ".unity3d";
 
 		WWW www = new WWW(path);
 		yield return www;

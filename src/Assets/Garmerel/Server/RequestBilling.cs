@@ -22,8 +22,7 @@ namespace Garmerel.Server
 		protected static Query GetDefaultQuery(string packageName, string sku, string token)
 		{
 			Query query = new Query();
-			string platform = string.Empty;
-			platform = "and";
+			string platform = "and";
 			query.Add("packageName", packageName);
 			query.Add("sku", sku);
 			query.Add("purchaseToken", token);

@@ -13,12 +13,12 @@ namespace Garmerel.Server
 		public static void Default(string log, Action<ResponseStatus, JToken> callback = null)		
 		{
 			Query query = GetDefaultQuery(log);
-			string pid = SettingsManager.GetPlatform();
-			if (pid == "local")
+			string platform = SettingsManager.GetPlatform();
+			if (platform == "local")
 			{
-				pid = "and";
+				platform = "and";
 			}
-			query.platform = pid;
+			query.platform = platform;
 			query.method = method;
 			Server.instance.SendRequest(query, callback);
 		}

@@ -14,12 +14,12 @@ namespace Garmerel.Server
 		public static void Default(Action<ResponseStatus, JToken> callback, bool noResponse = false)
 		{
 			Query query = GetDefaultQuery(noResponse);
-			string pid = SettingsManager.GetPlatform();
-			if (pid == "local")
+			string platform = SettingsManager.GetPlatform();
+			if (platform == "local")
 			{
-				pid = "and";
+				platform = "and";
 			}
-			query.platform = pid;
+			query.platform = platform;
 			query.method = method;
 			Server.instance.SendRequest(query, callback);
 		}

@@ -138,9 +138,9 @@ public class UserData
         {
 			foreach (JToken innerQuest in quests)
 			{
-				int quest = (int)innerQuest["id"];
+				int questId = (int)innerQuest["id"];
 
-				QuestManager.instance.currentDailyQuests.Add(QuestData.CreateQuestData(QuestLibrary.instance.GetItem(quest)));
+				QuestManager.instance.currentDailyQuests.Add(QuestData.CreateQuestData(QuestLibrary.instance.GetItem(questId)));
 			}
 		}
 	}
