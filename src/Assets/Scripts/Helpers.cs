@@ -290,8 +290,7 @@ namespace Utilities
 
         public static T GetReference<T>(object inObj, string fieldName) where T : class
         {
-            object value = GetField(inObj, fieldName);
-            return value as T;
+            return GetField(inObj, fieldName) as T;
         }
 
         private static object GetField(object inObj, string fieldName)

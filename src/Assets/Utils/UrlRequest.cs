@@ -64,8 +64,7 @@ public class UrlRequest : MonoBehaviour
 		Stream responseStream = webResponse.GetResponseStream();
 		StreamReader reader = new StreamReader(responseStream);
 
-		string response = reader.ReadToEnd();
-		return response;
+		return reader.ReadToEnd();
 	}
 
 	protected static void OnGetAsynchronousResponseCallback(IAsyncResult asynchronousResult)

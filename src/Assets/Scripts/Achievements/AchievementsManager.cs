@@ -59,11 +59,10 @@ public class AchievementsManager : MonoBehaviour {
             jArr.Add (item);
         }
 
-        JObject data = new JObject () { 
+        return new JObject () { 
             { "progress", jObj },
             { "completed", jArr }
         };
-        return data;
     }
 
     public void WriteAchievemetProgress(string type, string main, string optional = "none", string targetInfo = "", int progressCount = 1) {

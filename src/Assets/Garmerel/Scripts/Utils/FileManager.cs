@@ -15,8 +15,7 @@ namespace Garmerel.Utils
 
 		public static string GetPersistentDataPath()
 		{
-			string path = Application.persistentDataPath;
-			return path;
+			return Application.persistentDataPath;
 		}
 
 		public static string GetCurrentPath()
@@ -31,9 +30,7 @@ namespace Garmerel.Utils
 
 		public static string GetRelativeFilePath(string fileName)
 		{
-			string practicalFileName = GetCurrentPath() + fileName;
-			
-			return practicalFileName;
+			return GetCurrentPath() + fileName;
 		}
 
 		public static void CreateFile(string fileName)
@@ -78,9 +75,7 @@ namespace Garmerel.Utils
 		{
 			ValidateFileExists(fileName);
 			
-			string s = File.ReadAllText(fileName);			
-			
-			return s;
+			return File.ReadAllText(fileName);
 		}
 
 		public static void SetFileContents(string fileName, string fileContentsNew)
@@ -93,20 +88,20 @@ namespace Garmerel.Utils
 
 		public static void AppendFileContents(string fileName, string fileContentsNew)
 		{
-			string s = GetFileContents(fileName);
+			string contents = GetFileContents(fileName);
 			
-			s = s + fileContentsNew;
+			contents = contents + fileContentsNew;
 			
-			SetFileContents(fileName, s);
+			SetFileContents(fileName, contents);
 		}
 
 		public static void PrependFileContents(string fileName, string fileContentsNew)
 		{
-			string s = GetFileContents(fileName);
+			string contents = GetFileContents(fileName);
 			
-			s = fileContentsNew + s;
+			contents = fileContentsNew + contents;
 			
-			SetFileContents(fileName, s);
+			SetFileContents(fileName, contents);
 		}
 
 		public static void TruncateFileContents(string fileName)
@@ -116,9 +111,7 @@ namespace Garmerel.Utils
 
 		protected static bool GetFileNameIsValid(string fileName)
 		{
-			bool result = fileName.Length > 0;         
-			
-			return result;
+			return fileName.Length > 0;
 		}
 
 		protected static void ValidateFileName(string fileName)

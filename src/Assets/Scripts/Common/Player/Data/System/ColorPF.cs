@@ -11,8 +11,7 @@ namespace Garmerel.Extension {
 		public static string ToHex(this Color color)
 		{
 			Color32 color32 = color;
-			string hex = "#" + color32.r.ToString ("X2") + color32.g.ToString ("X2") + color32.b.ToString ("X2");
-			return hex;
+			return "#" + color32.r.ToString ("X2") + color32.g.ToString ("X2") + color32.b.ToString ("X2");
 		}
 	}
 
