@@ -127,7 +127,7 @@ public class PlayerMoneyData
 		JObject json = new JObject();
 		foreach (var currency in this.counts)
 		{
-			string key = currency.Key.ToString();
+			string key = currency.Key;
 			string value = currency.Value.ToString();
 
 			json.Add(key, value);
