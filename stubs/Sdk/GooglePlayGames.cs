@@ -1,5 +1,5 @@
 // Stands in for Google Play Games (GooglePlayGames.PlayGamesPlatform) and Unity's Social API (UnityEngine.Social,
-// UnityEngine.SocialPlatforms.ILocalUser) as Main, TopListPanek, ResultWindow and AchievementsManager call them:
+// UnityEngine.SocialPlatforms.ILocalUser) as Main, TopListPanel, ResultWindow and AchievementsManager call them:
 // sign-in succeeds for the stand-in user (StandInUser.cs); the leaderboard and achievement screens, score and
 // achievement reports are logged, and reports succeed.
 using System;
