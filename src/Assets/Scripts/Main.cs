@@ -79,10 +79,10 @@ public class Main : MonoBehaviour
                     LevelUI.instance.PauseClick();
                 } else {
                     WindowsDelegate.instance.ShowLocationInfo(LevelController.id, new int[] {
-                        1,
-                        5,
-                        3,
-                        2
+                        (int)BuffLibrary.Buffs.Coin,
+                        (int)BuffLibrary.Buffs.Gold_Horseshoe,
+                        (int)BuffLibrary.Buffs.Heart,
+                        (int)BuffLibrary.Buffs.Pepper
                     });
                 }
             } else {

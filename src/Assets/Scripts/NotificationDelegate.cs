@@ -20,17 +20,17 @@ public class NotificationDelegate : MonoBehaviour
     private void ComeBack() {
         string title = LocaleManager.instance.GetItem("notificationTitle");
 
-        string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(4).message.GetRandomElement()).Split('|');
+        string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_1_DAY).message.GetRandomElement()).Split('|');
         string bar = text[0];
         string description = text[1];
         MobileNotification.Create(43360, bar, title, description, 86400);
 
-        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(5).message.GetRandomElement()).Split('|');
+        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_3_DAY).message.GetRandomElement()).Split('|');
         bar = text[0];
         description = text[1];
         MobileNotification.Create(43361, bar, title, description, 259200);
 
-        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(6).message.GetRandomElement()).Split('|');
+        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_5_DAY).message.GetRandomElement()).Split('|');
         bar = text[0];
         description = text[1];
         MobileNotification.Create(43362, bar, title, description, 432000);
@@ -41,10 +41,10 @@ public class NotificationDelegate : MonoBehaviour
         string barText = string.Empty;
         int type = 0;
         if (QuestManager.instance.currentDailyQuests.Count < 3) {
-            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(2).message.GetRandomElement());
+            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.NEW_DAILY_QUEST).message.GetRandomElement());
             type = 43368;
         } else {
-            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(3).message.GetRandomElement());
+            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.HAS_QUESTS).message.GetRandomElement());
             type = 43369;
         }
 
@@ -73,7 +73,7 @@ public class NotificationDelegate : MonoBehaviour
             if (i > 5) {
                 break;
             }
-            string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(1).message.GetRandomElement()).Split('|');
+            string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.HAPPY_HOURS).message.GetRandomElement()).Split('|');
             string bar = text[0];
             string description = text[1];
             double timestamp = 0;

@@ -206,7 +206,7 @@ public class SocialWindow : Garmerel.UI.Window
                     MarkCompleted();
                     UserData.instance.Save();
                     
-                    var action = PlatformActionLibrary.instance.GetItem(8);
+                    var action = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.INVITE);
                     PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.INVITE,
                                                             action.id,
                                                             SettingsManager.GetId(),

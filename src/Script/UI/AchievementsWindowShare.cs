@@ -33,7 +33,7 @@ public class AchievementsWindowShare : Window {
         if (SettingsManager.IsAuthorized && InternetHelper.Available()) {
 
             shareBtn.onClick.AddListener(() => {
-                PlatformActionLibItem item = PlatformActionLibrary.instance.GetItem(7);
+                PlatformActionLibItem item = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.GOT_ACHIEVEMENT);
                 PlatformActionWallpost wallpost = item.wallpost.GetRandomElement();
                 string[] completionParams = new string[0];
 

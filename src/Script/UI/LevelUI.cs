@@ -167,7 +167,7 @@ public class LevelUI : UIScene {
                 colorAnim.Play();
             }
             staminaState = 0;
-            if (UserData.instance.buffs.GetCount(2) > 0) {
+            if (UserData.instance.buffs.GetCount((int)BuffLibrary.Buffs.Pepper) > 0) {
                 pepperBtn.interactable = true;
                 pepperBtnBackground.color = pepperBtnStartColor;
             }
@@ -216,7 +216,7 @@ public class LevelUI : UIScene {
     }
 
     public void InitPepperBtn() {
-        int count = UserData.instance.buffs.GetCount(2);
+        int count = UserData.instance.buffs.GetCount((int)BuffLibrary.Buffs.Pepper);
         pepperBtnText.text = count.ToString();
         if (count == 0) {
             pepperBtn.interactable = false;
@@ -232,9 +232,9 @@ public class LevelUI : UIScene {
         Queue<GameObject> icons = new Queue<GameObject>(buffsIDs.Length);
         for (int i = 0; i < buffsIDs.Length; i++) {
             switch (buffsIDs[i]) {
-                case 5: icons.Enqueue(buffsIcons[0]); break;
-                case 3: icons.Enqueue(buffsIcons[1]); break;
-                case 1: icons.Enqueue(buffsIcons[2]); break;
+                case (int)BuffLibrary.Buffs.Gold_Horseshoe: icons.Enqueue(buffsIcons[0]); break;
+                case (int)BuffLibrary.Buffs.Heart: icons.Enqueue(buffsIcons[1]); break;
+                case (int)BuffLibrary.Buffs.Coin: icons.Enqueue(buffsIcons[2]); break;
                 default: break;
             }
         }
@@ -251,7 +251,7 @@ public class LevelUI : UIScene {
     #endregion
 
     void OnReincarnation() {
-        if(UserData.instance.buffs.GetCount(3) <= 0) {
+        if(UserData.instance.buffs.GetCount(BuffTypes.Life) <= 0) {
             buffsIcons[1].SetActive(false);
         }
     }
@@ -260,8 +260,8 @@ public class LevelUI : UIScene {
         if (Player.Contollers.character.isLock) return;
         pepperBtn.interactable = false;
         pepperBtnBackground.color = Color.white;
-        UserData.instance.buffs.AddCount(2, -1);
-        int count = UserData.instance.buffs.GetCount(2);
+        UserData.instance.buffs.AddCount((int)BuffLibrary.Buffs.Pepper, -1);
+        int count = UserData.instance.buffs.GetCount((int)BuffLibrary.Buffs.Pepper);
         pepperBtnText.text = count.ToString();
         Player.Data.stamina = 0.99f;
         Player.Contollers.ui.IncreaseStamina();

@@ -72,7 +72,7 @@ public class MenuUI : UIScene {
                         PanelsDelegate.instance.ShowLocations();
                     }
                     else {
-                        WindowsDelegate.instance.ShowLocationInfo(PanelsDelegate.instance.locationInfoID, new int[] { 1, 5, 3, 2 });
+                        WindowsDelegate.instance.ShowLocationInfo(PanelsDelegate.instance.locationInfoID, new int[] {(int)BuffLibrary.Buffs.Coin, (int)BuffLibrary.Buffs.Gold_Horseshoe, (int)BuffLibrary.Buffs.Heart, (int)BuffLibrary.Buffs.Pepper});
                     }
                 }
             }

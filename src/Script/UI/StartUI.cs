@@ -69,7 +69,7 @@ public class StartUI : UIScene {
             PlatformCurrent.Invite((isOK) => {
 
                 if (isOK) {
-                    PlatformActionLibItem plActionItem = PlatformActionLibrary.instance.GetItem(8);
+                    PlatformActionLibItem plActionItem = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.INVITE);
                     PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.INVITE, plActionItem.id, SettingsManager.GetId(), string.Empty, 0, 0, 0);
                     AchievementsManager.instance.WriteAchievemetProgress("Single", "invite", "none", string.Empty, 1);
                 }

@@ -54,7 +54,7 @@ public class DistanceShareWindow : Window
 		if (SettingsManager.IsAuthorized && InternetHelper.Available())
 		{
 			shareBtn.onClick.AddListener(() => {
-				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(12);
+				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.SHARE);
 				PlatformActionWallpost pawPost = plai.wallpost.GetRandomElement();
 
 				if (SettingsManager.GetPlatform() == PlatformFacebook.name)

@@ -36,7 +36,7 @@ public class FirstPlaceShareWindow : Window
 		if (SettingsManager.IsAuthorized && InternetHelper.Available())
 		{
 			shareBtn.onClick.AddListener(() => {
-				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(11);
+				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.FIRST_PLACE);
 				PlatformActionWallpost pawPost = plai.wallpost.GetRandomElement();
 
 				if (SettingsManager.GetPlatform() == PlatformFacebook.name)

@@ -222,10 +222,10 @@ public class LocationInfoWindow : Window
 		{
 			switch (levelBuffs[i])
 			{
-				case 1: InitBuff(coin.gameObject, levelBuffs[i]); break;
-				case 5: InitBuff(goldHorseshoe.gameObject, levelBuffs[i]); break;
-				case 3: InitBuff(heart.gameObject, levelBuffs[i]); break;
-				case 2: InitBuff(pepper.gameObject, levelBuffs[i]); break;
+				case (int)BuffLibrary.Buffs.Coin: InitBuff(coin.gameObject, levelBuffs[i]); break;
+				case (int)BuffLibrary.Buffs.Gold_Horseshoe: InitBuff(goldHorseshoe.gameObject, levelBuffs[i]); break;
+				case (int)BuffLibrary.Buffs.Heart: InitBuff(heart.gameObject, levelBuffs[i]); break;
+				case (int)BuffLibrary.Buffs.Pepper: InitBuff(pepper.gameObject, levelBuffs[i]); break;
 			}
 		}
 	}

@@ -62,7 +62,7 @@ public class LocationLockInfoWindow : Window
             int record = UserData.instance.locations.GetRecord(prevLib.id);
 
             if (record >= prevLib.unlockData.count)
-                WindowsDelegate.instance.ShowLocationInfo(prevLib.id, new int[]{1, 5, 3, 2});
+                WindowsDelegate.instance.ShowLocationInfo(prevLib.id, new int[] {(int)BuffLibrary.Buffs.Coin, (int)BuffLibrary.Buffs.Gold_Horseshoe, (int)BuffLibrary.Buffs.Heart, (int)BuffLibrary.Buffs.Pepper});
             else        
                 WindowsDelegate.instance.ShowLocationLockInfo(prevLib.id, null);
         });
@@ -76,7 +76,7 @@ public class LocationLockInfoWindow : Window
 
                 Dismiss(null);
 
-                WindowsDelegate.instance.ShowLocationInfo(locationLib.id, new int[]{1, 5, 3, 2});
+                WindowsDelegate.instance.ShowLocationInfo(locationLib.id, new int[] {(int)BuffLibrary.Buffs.Coin, (int)BuffLibrary.Buffs.Gold_Horseshoe, (int)BuffLibrary.Buffs.Heart, (int)BuffLibrary.Buffs.Pepper});
 
                 PFLogManager.Instance.AddBuyGame(PFLogManager.CURRENCY_TYPE.HARD, PFLogManager.BUY_GAME_OBJECT_TYPE.ZONE, locationLib.id, locationLib.unlockPrice.count);
             }

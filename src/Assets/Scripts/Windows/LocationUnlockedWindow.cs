@@ -37,7 +37,7 @@ public class LocationUnlockedWindow : Window
 		{
 			shareBtn.onClick.AddListener(() => 
 			{
-				PlatformActionLibItem pal = PlatformActionLibrary.instance.GetItem(10);
+				PlatformActionLibItem pal = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.OPEN_LOCATION);
 				PlatformActionWallpost wallpost = pal.wallpost.GetRandomElement();
 				
 				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, pal.id, SettingsManager.GetId(), string.Empty, 0, 0, 0);

@@ -73,7 +73,7 @@ public class PausePanel : Window {
 		if(InternetHelper.Available()) {
 			PlatformCurrent.Invite((bool isOK) => {
 				if(isOK) {
-					PlatformActionLibItem inviteAction = PlatformActionLibrary.instance.GetItem(8);
+					PlatformActionLibItem inviteAction = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.INVITE);
 					PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.INVITE, inviteAction.id, SettingsManager.GetId(), string.Empty, LevelController.id, UserData.instance.locations.lastTemplate, UserData.instance.locations.lastLine);
 					AchievementsManager.instance.WriteAchievemetProgress("Single", "invite", "none", string.Empty, 1);
 				}

@@ -49,7 +49,7 @@ public class SkillsPanel : Panel {
 				TutorialManager.Instance.lifeBuffPurchased = true;
 				DestroyIt();
 				Reincarnation();
-				UserData.instance.buffs.AddCount(3, -1);
+				UserData.instance.buffs.AddCount(BuffTypes.Life, -1);
 				TutorialManager.Instance.TurnOffTutorialButton(buyButton);
 			});		
 			TutorialManager.Instance.ShowTutorialButton(buyButton);

@@ -128,7 +128,7 @@ public class TopListPanel : Panel {
 		if(InternetHelper.Available()) {
 			PlatformCurrent.Invite((bool isOK) => {
 				if(isOK) {
-					PlatformActionLibItem inviteAction = PlatformActionLibrary.instance.GetItem(8);
+					PlatformActionLibItem inviteAction = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.INVITE);
 					PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.INVITE, inviteAction.id, SettingsManager.GetId(), string.Empty, 0, 0, 0);
 					AchievementsManager.instance.WriteAchievemetProgress("Single", "invite", "none", string.Empty, 1);
 				}
