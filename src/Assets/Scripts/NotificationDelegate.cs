@@ -76,7 +76,7 @@ public class NotificationDelegate : MonoBehaviour
             string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.HAPPY_HOURS).message.GetRandomElement()).Split('|');
             string bar = text[0];
             string description = text[1];
-            double timestamp = 0;
+            double delay = 0;
             string[] time = itemTime.Split(' ');
 
             string seconds = time[0];
@@ -97,44 +97,44 @@ public class NotificationDelegate : MonoBehaviour
             parsed = (minutes == "*") ? parsed.AddMinutes(DateTime.Now.Minute) : parsed.AddMinutes(double.Parse(minutes));
             parsed = (seconds == "*") ? parsed.AddSeconds(DateTime.Now.Second) : parsed.AddSeconds(double.Parse(seconds));
 
-            timestamp = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
+            delay = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
 
-            if (timestamp < 0) {
+            if (delay < 0) {
                 if (month == "*" && dayWeek == "*" && dayMonth == "*") {
                     parsed = parsed.AddDays(1);
                 }
-                timestamp = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
+                delay = (parsed - ZalmeNex.DorbeVan.UNIX_EPOCH).TotalSeconds - ZalmeNex.DorbeVan.GetTimestamp();
             }
 
-            if (timestamp > 0) {
-               MobileNotification.Create(GetHappyTimeType(i), bar, title, description, (int)timestamp);
+            if (delay > 0) {
+               MobileNotification.Create(GetHappyTimeType(i), bar, title, description, (int)delay);
             }
             i++;
         }
     }
 
     private int GetHappyTimeType(int i) {
-        var counter = 0;
+        var type = 0;
         switch (i) {
             case 1:
-                counter = 43363;
+                type = 43363;
                 break;
             case 2:
-                counter = 43364;
+                type = 43364;
                 break;
             case 3:
-                counter = 43365;
+                type = 43365;
                 break;
             case 4:
-                counter = 43366;
+                type = 43366;
                 break;
             case 5:
-                counter = 43367;
+                type = 43367;
                 break;
             default:
-                counter = 43363;
+                type = 43363;
                 break;
         }
-        return counter;
+        return type;
     }
 }

@@ -43,7 +43,7 @@ public class LevelUI : UIScene {
     bool isBuffsPresented = false;
     float startLerpTime = 0;
     float staminaValue = 0;
-    float tempVerticalSpeed = 0;
+    float verticalSpeedVelocity = 0;
     float prevStaminaVal = 0;
     float cabbageTimer = 0;
     Animator staminaAnimator;
@@ -147,7 +147,7 @@ public class LevelUI : UIScene {
         }
         if (decreaseStamina && staminaBar.fillAmount > staminaValue) {
             staminaBar.fillAmount = Mathf.Lerp(prevStaminaVal, staminaValue, (Time.time - startLerpTime) * staminaBarSpeed / staminaBarDuration);
-            Player.Contollers.character.verticalSpeed = Mathf.SmoothDamp(Player.Contollers.character.verticalSpeed, Player.Data.startSpeed, ref tempVerticalSpeed, Player.Contollers.character.godDuration);
+            Player.Contollers.character.verticalSpeed = Mathf.SmoothDamp(Player.Contollers.character.verticalSpeed, Player.Data.startSpeed, ref verticalSpeedVelocity, Player.Contollers.character.godDuration);
         }
         else if (increaseStamina && staminaBar.fillAmount < staminaValue) {
             staminaState = 1;
@@ -277,11 +277,11 @@ public class LevelUI : UIScene {
     public void ReskinStaminaBar(int playerSkin) {
         switch (playerSkin) {
             case 3:
-                Texture2D tex = Player.Contollers.level.skinObjs["bar_buttom"] as Texture2D;
-                Sprite buttomSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 5f));
+                Texture2D bottomTex = Player.Contollers.level.skinObjs["bar_buttom"] as Texture2D;
+                Sprite buttomSprite = Sprite.Create(bottomTex, new Rect(0, 0, bottomTex.width, bottomTex.height), new Vector2(0.5f, 5f));
                 staminaBottomIcon.sprite = buttomSprite;
-                Texture2D newTex = Player.Contollers.level.skinObjs["bar_top"] as Texture2D;
-                Sprite topTitleSprite = Sprite.Create(newTex, new Rect(0, 0, newTex.width, newTex.height), new Vector2(0.5f, 5f));
+                Texture2D topTex = Player.Contollers.level.skinObjs["bar_top"] as Texture2D;
+                Sprite topTitleSprite = Sprite.Create(topTex, new Rect(0, 0, topTex.width, topTex.height), new Vector2(0.5f, 5f));
                 staminaTopIcon.sprite = topTitleSprite;
                 break;
         }

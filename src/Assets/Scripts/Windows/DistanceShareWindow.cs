@@ -35,9 +35,9 @@ public class DistanceShareWindow : Window
 			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
 		}
 
-		int currentTime = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
+		int sinceLastShow = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
 		
-        if (Controls.instance.needShowRate && !UserData.instance.isRated && (currentTime > Controls.instance.rateAppTimeout))
+        if (Controls.instance.needShowRate && !UserData.instance.isRated && (sinceLastShow > Controls.instance.rateAppTimeout))
         {
 			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
 
@@ -54,17 +54,17 @@ public class DistanceShareWindow : Window
 		if (SettingsManager.IsAuthorized && InternetHelper.Available())
 		{
 			shareBtn.onClick.AddListener(() => {
-				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.SHARE);
-				PlatformActionWallpost pawPost = plai.wallpost.GetRandomElement();
+				PlatformActionLibItem shareAction = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.SHARE);
+				PlatformActionWallpost wallpost = shareAction.wallpost.GetRandomElement();
 
 				if (SettingsManager.GetPlatform() == PlatformFacebook.name)
 				{
 					PlatformCurrent.WallPost(new string[]{
 						"location",
 						"me/barunner:ran",
-						LocaleManager.instance.GetItem(pawPost.title),
-						Controls.instance.Url + LocaleManager.instance.GetItem(pawPost.picture),
-						LocaleManager.instance.GetItem(pawPost.description),
+						LocaleManager.instance.GetItem(wallpost.title),
+						Controls.instance.Url + LocaleManager.instance.GetItem(wallpost.picture),
+						LocaleManager.instance.GetItem(wallpost.description),
 						"https://play.google.com/store/apps/details?id=com.example.game"
 					}, () => { 
 						
@@ -97,7 +97,7 @@ public class DistanceShareWindow : Window
 					});
 				}
 
-				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, plai.id, SettingsManager.GetId(), string.Empty, LevelController.id, UserData.instance.locations.lastTemplate, UserData.instance.locations.lastLine);
+				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, shareAction.id, SettingsManager.GetId(), string.Empty, LevelController.id, UserData.instance.locations.lastTemplate, UserData.instance.locations.lastLine);
 			});
 		}
 		else
@@ -123,12 +123,12 @@ public class DistanceShareWindow : Window
 
 		if (LevelController.id > 1)
 		{
-			LocationLibItem lli = LocationLibrary.instance.GetItem(LevelController.id);
-			string fileUrl = string.Format("{0}{1}", Controls.instance.Url, lli.bundle.url);
+			LocationLibItem locationLib = LocationLibrary.instance.GetItem(LevelController.id);
+			string fileUrl = string.Format("{0}{1}", Controls.instance.Url, locationLib.bundle.url);
 
 			if (DLCManager.isCached(fileUrl, 0))
 			{
-				StartCoroutine(DLCManager.DownloadAssetBundle(fileUrl, 0, Convert.ToUInt32(lli.bundle.crc), "art_distance_" + LevelController.id, (UnityEngine.Object obj) => {
+				StartCoroutine(DLCManager.DownloadAssetBundle(fileUrl, 0, Convert.ToUInt32(locationLib.bundle.crc), "art_distance_" + LevelController.id, (UnityEngine.Object obj) => {
 					Texture2D texture = obj as Texture2D;
 					locationImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 				}));

@@ -36,17 +36,17 @@ public class FirstPlaceShareWindow : Window
 		if (SettingsManager.IsAuthorized && InternetHelper.Available())
 		{
 			shareBtn.onClick.AddListener(() => {
-				PlatformActionLibItem plai = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.FIRST_PLACE);
-				PlatformActionWallpost pawPost = plai.wallpost.GetRandomElement();
+				PlatformActionLibItem shareAction = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.FIRST_PLACE);
+				PlatformActionWallpost wallpost = shareAction.wallpost.GetRandomElement();
 
 				if (SettingsManager.GetPlatform() == PlatformFacebook.name)
 				{
 					PlatformCurrent.WallPost(new string[]{
 						"location",
 						"me/barunner:won_first_place",
-						LocaleManager.instance.GetItem(pawPost.title),
-						Controls.instance.Url + LocaleManager.instance.GetItem(pawPost.picture),
-						LocaleManager.instance.GetItem(pawPost.description),
+						LocaleManager.instance.GetItem(wallpost.title),
+						Controls.instance.Url + LocaleManager.instance.GetItem(wallpost.picture),
+						LocaleManager.instance.GetItem(wallpost.description),
 						"https://play.google.com/store/apps/details?id=com.example.game"
 					}, () => { Close();	});
 				}
@@ -55,7 +55,7 @@ public class FirstPlaceShareWindow : Window
 					PlatformCurrent.Invite((bool isOK) => { Close(); });
 				}
 
-				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, plai.id, SettingsManager.GetId(), string.Empty, LevelController.id, UserData.instance.locations.lastTemplate, UserData.instance.locations.lastLine);
+				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, shareAction.id, SettingsManager.GetId(), string.Empty, LevelController.id, UserData.instance.locations.lastTemplate, UserData.instance.locations.lastLine);
 			});
 		}
 		else

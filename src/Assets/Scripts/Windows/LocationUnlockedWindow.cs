@@ -37,10 +37,10 @@ public class LocationUnlockedWindow : Window
 		{
 			shareBtn.onClick.AddListener(() => 
 			{
-				PlatformActionLibItem pal = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.OPEN_LOCATION);
-				PlatformActionWallpost wallpost = pal.wallpost.GetRandomElement();
+				PlatformActionLibItem shareAction = PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.OPEN_LOCATION);
+				PlatformActionWallpost wallpost = shareAction.wallpost.GetRandomElement();
 				
-				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, pal.id, SettingsManager.GetId(), string.Empty, 0, 0, 0);
+				PFLogManager.Instance.AddPlatformAction(PFLogManager.PLATFORM_ACTION_OBJECT_TYPE.POST, shareAction.id, SettingsManager.GetId(), string.Empty, 0, 0, 0);
 
 				if (SettingsManager.GetPlatform() == PlatformFacebook.name)
 				{
@@ -95,9 +95,9 @@ public class LocationUnlockedWindow : Window
 		if (UserData.instance.lastShowRateApp == 0)
 			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
 		
-		int curTime = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
+		int sinceLastShow = DorbeVan.GetTimestamp() - UserData.instance.lastShowRateApp;
 		
-		if (Controls.instance.needShowRate && !UserData.instance.isRated && curTime > Controls.instance.rateAppTimeout)
+		if (Controls.instance.needShowRate && !UserData.instance.isRated && sinceLastShow > Controls.instance.rateAppTimeout)
 		{
 			UserData.instance.lastShowRateApp = DorbeVan.GetTimestamp();
 			

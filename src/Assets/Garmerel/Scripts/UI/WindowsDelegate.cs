@@ -338,11 +338,11 @@ public class WindowsDelegate : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows window to share the achioevement on success.
+    /// Shows window to share the achievement on success.
     /// </summary>
-    /// <param name="achioevementID">Achioevement identifier to share.</param>
+    /// <param name="achievementID">Achievement identifier to share.</param>
     /// <param name="closeCallback">Callback on window closing.</param>
-    public void ShowAchievementsShareWindow(int achioevementID, Action closeCallback = null)
+    public void ShowAchievementsShareWindow(int achievementID, Action closeCallback = null)
     {
         var window = InstantiateWindow(windowsData.achievementShareWindow);
 
@@ -350,7 +350,7 @@ public class WindowsDelegate : MonoBehaviour
             return;
 
         Window share = window.GetComponent<Window>();
-        share.Present(closeCallback, achioevementID);
+        share.Present(closeCallback, achievementID);
     }
 
     /// <summary>
@@ -454,8 +454,8 @@ public class WindowsDelegate : MonoBehaviour
         if (window == null)
             return;
 
-        Window unlocked = window.GetComponent<Window>();
-        unlocked.Present(successCallback, failCallback);
+        Window authorize = window.GetComponent<Window>();
+        authorize.Present(successCallback, failCallback);
     }
 
 

@@ -208,9 +208,9 @@ public class PlatformFacebook : PlatformBase
 
         List<JToken> friendsData = new List<JToken>();
 
-        foreach(JToken emp in data["data"])
+        foreach(JToken friend in data["data"])
         {
-            friendsData.Add(emp);
+            friendsData.Add(friend);
         }
 
 		Debug.Log("FRIENDS COUNT = " + friendsData.Count);
@@ -236,9 +236,9 @@ public class PlatformFacebook : PlatformBase
 
 							List<JToken> friendsData = new List<JToken>();
 
-							foreach(JToken emp in data["data"])
+							foreach(JToken friend in data["data"])
 							{
-									friendsData.Add(emp);
+									friendsData.Add(friend);
 							}
 
 							if(callback != null)
@@ -310,11 +310,7 @@ public class PlatformFacebook : PlatformBase
 	{
 		List<object> filters = new List<object>();
 
-		object type = new object();
-
-		type = "app_non_users";
-
-		filters.Add(type);
+		filters.Add("app_non_users");
 
 		PlatformActionLibItem item = PlatformActionLibrary.instance.GetItem((int)PlatformAction.Invite);
 

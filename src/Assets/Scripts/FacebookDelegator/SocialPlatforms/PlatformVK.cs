@@ -467,11 +467,11 @@ public class PlatformVK : PlatformBase
 					
 					Notification(LocaleManager.instance.GetItem(item.message.GetRandomElement()), (string)friend["id"], "invite", string.Empty, null);
 
-					var f = GetFriendData(friend);
+					var friendData = GetFriendData(friend);
 
 					string message = LocaleManager.instance.GetItem("InviteAlertText");
 
-					message = message.Replace("{friend}", f.name);
+					message = message.Replace("{friend}", friendData.name);
 
 					WindowsDelegate.instance.ShowAlert(LocaleManager.instance.GetItem("InviteAlertTitle"), message, 
 						() =>

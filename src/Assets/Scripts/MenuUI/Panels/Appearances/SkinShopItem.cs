@@ -120,11 +120,11 @@ public class SkinShopItem : MonoBehaviour {
         {
             Debug.Log("Preload skin");
 
-            List<string> glist = CELL.FindSkinRes(itemID);
+            List<string> skinRes = CELL.FindSkinRes(itemID);
 
             if (lastBundleRequest != null) StopCoroutine(lastBundleRequest);
             objList.Clear();
-            foreach (string s in glist)
+            foreach (string s in skinRes)
             {
                 objList.Add(s);
             }

@@ -74,19 +74,19 @@ public class LocationsPanel : Panel
         }
 
         //under construction
-        var goo = MonoBehaviour.Instantiate(buttonObject, Vector3.zero, Quaternion.identity) as GameObject;
-        var b = goo.GetComponent<LocationButton>();
-        b.SetLevelID(0);
-        b.SetImage(Resources.Load<Sprite>("Previews/preview_lock"));
-        b.SetName(LocaleManager.instance.GetItem("locationButtonUnderConstruction"));
-        b.DisableCount(true);
-        b.SetCallback(()=>
+        var underConstructionGo = MonoBehaviour.Instantiate(buttonObject, Vector3.zero, Quaternion.identity) as GameObject;
+        var underConstructionButton = underConstructionGo.GetComponent<LocationButton>();
+        underConstructionButton.SetLevelID(0);
+        underConstructionButton.SetImage(Resources.Load<Sprite>("Previews/preview_lock"));
+        underConstructionButton.SetName(LocaleManager.instance.GetItem("locationButtonUnderConstruction"));
+        underConstructionButton.DisableCount(true);
+        underConstructionButton.SetCallback(()=>
         {
             WindowsDelegate.instance.ShowAlert(LocaleManager.instance.GetItem("alertLocationUnderConstructionTitle"),
                 LocaleManager.instance.GetItem("alertLocationUnderConstructionText"));
         });
-        goo.transform.SetParent(grid.transform);
-        goo.transform.localScale = Vector3.one;
+        underConstructionGo.transform.SetParent(grid.transform);
+        underConstructionGo.transform.localScale = Vector3.one;
 
         rt.sizeDelta = new Vector2(rt.sizeDelta.x, totalHeight);
     }

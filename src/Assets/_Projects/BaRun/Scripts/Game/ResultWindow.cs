@@ -276,8 +276,8 @@ public class ResultWindow : Window
 		{
 			StartCoroutine(DLCManager.DownloadAssetBundle(url, 0, crc: Convert.ToUInt32(libItem.bundle.crc), name: "preview_" + LevelController.id, 
 				callback: (UnityEngine.Object obj) => {
-					var _texture = obj as Texture2D;
-					preview.sprite = Sprite.Create (_texture, new Rect(0, 0, _texture.width, _texture.height), new Vector2(.5f, .5f));
+					var texture = obj as Texture2D;
+					preview.sprite = Sprite.Create (texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
 				}));
 		}
 		else
@@ -301,14 +301,14 @@ public class ResultWindow : Window
 					if ((string)f["platform_id"] != PlatformCurrent.GetUserId())
 					{					
 						var friend = FriendsManager.GetFriend((string)f["platform_id"]);
-						var friend2 = PlatformCurrent.GetFriendData(friend);
-						JObject newF = new JObject();
-						newF.Add("id", (string)f["platform_id"]);
-						newF.Add("name", friend2.name);
-						newF.Add("avatar", friend2.avatar);
-						newF.Add("record", (int)f["distance"]);
+						var friendData = PlatformCurrent.GetFriendData(friend);
+						JObject friendEntry = new JObject();
+						friendEntry.Add("id", (string)f["platform_id"]);
+						friendEntry.Add("name", friendData.name);
+						friendEntry.Add("avatar", friendData.avatar);
+						friendEntry.Add("record", (int)f["distance"]);
 
-						friends.Add(newF);
+						friends.Add(friendEntry);
 					}
 				}
 			}
@@ -346,9 +346,9 @@ public class ResultWindow : Window
 			friends.Add(myObj);
 			friends.Sort((an, bn) => { return (int)bn["record"] - (int)an["record"]; });
 			
-			var c = Math.Min(friends.Count, 4);
+			var placeCount = Math.Min(friends.Count, 4);
 			GameObject go = null;
-			for (int i = 0; i < c; i++)
+			for (int i = 0; i < placeCount; i++)
 			{
 				if (i == 0) go = topPanel.transform.FindChild("1stPlace").gameObject;
 				else if(i == 1) go = topPanel.transform.FindChild("2ndPlace").gameObject;
@@ -375,14 +375,14 @@ public class ResultWindow : Window
 					foreach (var f in resp["response"])
 					{	
 						overtakingId = (string)f["platform_id"];
-						int _distance = (int)f["distance"];
+						int distance = (int)f["distance"];
 						
-						if (prevRecord < _distance)
+						if (prevRecord < distance)
 						{
 							var friend = FriendsManager.GetFriend(overtakingId);
 						        	  
-							var friend2 = PlatformCurrent.GetFriendData(friend);
-							StartCoroutine(LoadAvatar(friend2.avatar, (Sprite sprite) => {
+							var friendData = PlatformCurrent.GetFriendData(friend);
+							StartCoroutine(LoadAvatar(friendData.avatar, (Sprite sprite) => {
 								overtakenFriendImage.sprite = sprite;
 							}));
 							StartCoroutine(LoadAvatar(UserData.instance.avatar, (Sprite sprite) => {

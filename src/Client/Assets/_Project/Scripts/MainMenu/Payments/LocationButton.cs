@@ -87,8 +87,8 @@ public class LocationButton : MonoBehaviour {
 
 			StartCoroutine(DLCManager.DownloadAssetBundle(bundleUrl, 0, crc, string.Format("preview_{0}", levelID), 
 				(obj) => {
-					Texture2D tmpTex = obj as Texture2D;
-					SetImage(Sprite.Create(tmpTex, new Rect(0, 0, tmpTex.width, tmpTex.height), new Vector2(0.5f, 0.5f)));
+					Texture2D texture = obj as Texture2D;
+					SetImage(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
 				}));
 
 			bundlePanel.gameObject.SetActive(false);
