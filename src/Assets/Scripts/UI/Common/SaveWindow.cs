@@ -253,9 +253,7 @@ public class SaveWindow : Window
 
     void CalculateRestartPrice()
     {
-        int calculatedPrice = Player.Contollers.level.restartPrice + Controls.instance.restartDeltaPrice;
-
-        Player.Contollers.level.restartPrice = calculatedPrice;
+        Player.Contollers.level.restartPrice = Player.Contollers.level.restartPrice + Controls.instance.restartDeltaPrice;
     }
 }
 
