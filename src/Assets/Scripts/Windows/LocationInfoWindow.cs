@@ -243,15 +243,15 @@ public class LocationInfoWindow : Window
 					if ((string)item["platform_id"] != PlatformCurrent.GetUserId())
 					{
 						JToken friend = FriendsManager.GetFriend((string)item["platform_id"]);
-						FriendData fd = PlatformCurrent.GetFriendData(friend);
+						FriendData friendData = PlatformCurrent.GetFriendData(friend);
 
-						JObject obj = new JObject();
+						JObject friendEntry = new JObject();
 						
-						obj.Add("name", fd.name);
-						obj.Add("avatar", fd.avatar);
-						obj.Add("record", (int)item["distance"]);
+						friendEntry.Add("name", friendData.name);
+						friendEntry.Add("avatar", friendData.avatar);
+						friendEntry.Add("record", (int)item["distance"]);
 							
-						data.Add(obj);
+						data.Add(friendEntry);
 					}
 				}
 			}

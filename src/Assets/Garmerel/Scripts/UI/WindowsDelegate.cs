@@ -470,18 +470,18 @@ public class WindowsDelegate : MonoBehaviour
         if (currentWindow != null && currentWindow.gameObject.name.Contains(prefab.name))
             return null;
 
-        Transform obj = Instantiate(prefab) as Transform;
+        Transform windowTransform = Instantiate(prefab) as Transform;
        
         if(canvas == null)
             canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
-        obj.transform.SetParent(canvas.transform);
-        obj.transform.localPosition = Vector3.zero;
-        obj.transform.localScale = Vector3.one;
+        windowTransform.transform.SetParent(canvas.transform);
+        windowTransform.transform.localPosition = Vector3.zero;
+        windowTransform.transform.localScale = Vector3.one;
 
         Panel panel = PanelsDelegate.instance.GetPresentedPanel();
         if (panel != null)
             panel.Hide();
 
-        return obj.gameObject;
+        return windowTransform.gameObject;
     }
 }
