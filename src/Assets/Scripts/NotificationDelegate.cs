@@ -20,17 +20,17 @@ public class NotificationDelegate : MonoBehaviour
     private void ComeBack() {
         string title = LocaleManager.instance.GetItem("notificationTitle");
 
-        string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(4).message.GetRandomElement()).Split('|');
+        string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_1_DAY).message.GetRandomElement()).Split('|');
         string bar = text[0];
         string description = text[1];
         MobileNotification.Create(43360, bar, title, description, 86400);
 
-        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(5).message.GetRandomElement()).Split('|');
+        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_3_DAY).message.GetRandomElement()).Split('|');
         bar = text[0];
         description = text[1];
         MobileNotification.Create(43361, bar, title, description, 259200);
 
-        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(6).message.GetRandomElement()).Split('|');
+        text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.COME_PLAY_5_DAY).message.GetRandomElement()).Split('|');
         bar = text[0];
         description = text[1];
         MobileNotification.Create(43362, bar, title, description, 432000);
@@ -41,10 +41,10 @@ public class NotificationDelegate : MonoBehaviour
         string barText = string.Empty;
         int type = 0;
         if (QuestManager.instance.currentDailyQuests.Count < 3) {
-            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(2).message.GetRandomElement());
+            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.NEW_DAILY_QUEST).message.GetRandomElement());
             type = 43368;
         } else {
-            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(3).message.GetRandomElement());
+            barText = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.HAS_QUESTS).message.GetRandomElement());
             type = 43369;
         }
 
@@ -73,10 +73,10 @@ public class NotificationDelegate : MonoBehaviour
             if (i > 5) {
                 break;
             }
-            string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(1).message.GetRandomElement()).Split('|');
+            string[] text = LocaleManager.instance.GetItem(PlatformActionLibrary.instance.GetItem(PlatformActionLibrary.HAPPY_HOURS).message.GetRandomElement()).Split('|');
             string bar = text[0];
             string description = text[1];
-            double timestamp = 0;
+            double delay = 0;
             string[] time = itemTime.Split(' ');
 
             string seconds = time[0];
@@ -97,44 +97,44 @@ public class NotificationDelegate : MonoBehaviour
             parsed = (minutes == "*") ? parsed.AddMinutes(DateTime.Now.Minute) : parsed.AddMinutes(double.Parse(minutes));
             parsed = (seconds == "*") ? parsed.AddSeconds(DateTime.Now.Second) : parsed.AddSeconds(double.Parse(seconds));
 
-            timestamp = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
+            delay = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
 
-            if (timestamp < 0) {
+            if (delay < 0) {
                 if (month == "*" && dayWeek == "*" && dayMonth == "*") {
                     parsed = parsed.AddDays(1);
                 }
-                timestamp = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
+                delay = (parsed - Utilities.Helpers.UNIX_EPOCH).TotalSeconds - Utilities.Helpers.GetTimestamp();
             }
 
-            if (timestamp > 0) {
-               MobileNotification.Create(GetHappyTimeType(i), bar, title, description, (int)timestamp);
+            if (delay > 0) {
+               MobileNotification.Create(GetHappyTimeType(i), bar, title, description, (int)delay);
             }
             i++;
         }
     }
 
     private int GetHappyTimeType(int i) {
-        var counter = 0;
+        var type = 0;
         switch (i) {
             case 1:
-                counter = 43363;
+                type = 43363;
                 break;
             case 2:
-                counter = 43364;
+                type = 43364;
                 break;
             case 3:
-                counter = 43365;
+                type = 43365;
                 break;
             case 4:
-                counter = 43366;
+                type = 43366;
                 break;
             case 5:
-                counter = 43367;
+                type = 43367;
                 break;
             default:
-                counter = 43363;
+                type = 43363;
                 break;
         }
-        return counter;
+        return type;
     }
 }

@@ -338,11 +338,11 @@ public class WindowsDelegate : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows window to share the achioevement on success.
+    /// Shows window to share the achievement on success.
     /// </summary>
-    /// <param name="achioevementID">Achioevement identifier to share.</param>
+    /// <param name="achievementID">Achievement identifier to share.</param>
     /// <param name="closeCallback">Callback on window closing.</param>
-    public void ShowAchievementsShareWindow(int achioevementID, Action closeCallback = null)
+    public void ShowAchievementsShareWindow(int achievementID, Action closeCallback = null)
     {
         var window = InstantiateWindow(windowsData.achievementShareWindow);
 
@@ -350,7 +350,7 @@ public class WindowsDelegate : MonoBehaviour
             return;
 
         Window share = window.GetComponent<Window>();
-        share.Present(closeCallback, achioevementID);
+        share.Present(closeCallback, achievementID);
     }
 
     /// <summary>
@@ -454,8 +454,8 @@ public class WindowsDelegate : MonoBehaviour
         if (window == null)
             return;
 
-        Window unlocked = window.GetComponent<Window>();
-        unlocked.Present(successCallback, failCallback);
+        Window authorize = window.GetComponent<Window>();
+        authorize.Present(successCallback, failCallback);
     }
 
 
@@ -470,18 +470,18 @@ public class WindowsDelegate : MonoBehaviour
         if (currentWindow != null && currentWindow.gameObject.name.Contains(prefab.name))
             return null;
 
-        Transform obj = Instantiate(prefab) as Transform;
+        Transform windowTransform = Instantiate(prefab) as Transform;
        
         if(canvas == null)
             canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
-        obj.transform.SetParent(canvas.transform);
-        obj.transform.localPosition = Vector3.zero;
-        obj.transform.localScale = Vector3.one;
+        windowTransform.transform.SetParent(canvas.transform);
+        windowTransform.transform.localPosition = Vector3.zero;
+        windowTransform.transform.localScale = Vector3.one;
 
         Panel panel = PanelsDelegate.instance.GetPresentedPanel();
         if (panel != null)
             panel.Hide();
 
-        return obj.gameObject;
+        return windowTransform.gameObject;
     }
 }
