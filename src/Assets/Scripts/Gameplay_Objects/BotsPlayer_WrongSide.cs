@@ -54,10 +54,10 @@ public class RunawayBot : Obstacle
     private bool isJump;
     private float targetPosY;
 
-    string text1 = string.Empty;
-    string text2 = string.Empty;
-    string text3 = string.Empty;
-    string text4 = string.Empty;
+    string catchText = string.Empty;
+    string escapedText = string.Empty;
+    string hitText = string.Empty;
+    string caughtText = string.Empty;
 
     #region Unity_API
 
@@ -113,7 +113,7 @@ public class RunawayBot : Obstacle
         if (life > 0)
         {
             Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-            Player.Contollers.level.runawayBotText.text = text2;
+            Player.Contollers.level.runawayBotText.text = escapedText;
         }
         isActive = false;
     }
@@ -128,7 +128,7 @@ public class RunawayBot : Obstacle
 
         // add text on visible viewpoint
         Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-        Player.Contollers.level.runawayBotText.text = text1;
+        Player.Contollers.level.runawayBotText.text = catchText;
 
         // run animation for frame
         animator.enabled = true;
@@ -148,8 +148,7 @@ public class RunawayBot : Obstacle
                 {
                     if (charRigidbody.position.y <= targetPosY)
                     {
-                        Vector2 mShift = charRigidbody.position + hitVelocity;
-                        charRigidbody.MovePosition(mShift);
+                        charRigidbody.MovePosition(charRigidbody.position + hitVelocity);
                     }
                     else
                     {
@@ -231,7 +230,7 @@ public class RunawayBot : Obstacle
         if (life > 0)
         {
             Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-            Player.Contollers.level.runawayBotText.text = text3;
+            Player.Contollers.level.runawayBotText.text = hitText;
 
             // coins drop from bot when hit
             int coinDrop = Random.Range(1, Controls.instance.maxDropRunawayBot + 1);
@@ -249,14 +248,14 @@ public class RunawayBot : Obstacle
             animator.Play("jump");
             StartCoroutine(EndJumpAnim());
 
-            targetPosY = charRigidbody.position.y + Player.Contollers.level.cellHeight * 6;
+            targetPosY = charRigidbody.position.y + Player.Contollers.level.cellHeight * bounce;
 
             speed -= Controls.instance.deltaSpeedRunawayBot;
         }
         else
         {
             Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-            Player.Contollers.level.runawayBotText.text = text4;
+            Player.Contollers.level.runawayBotText.text = caughtText;
 
             // money drop from bot when die
             int moneyDrop = Random.Range(1, Controls.instance.maxDropUnbreakable + 1);
@@ -344,17 +343,17 @@ public class RunawayBot : Obstacle
                                 {
                                     if (charRigidbody.transform.position.x < rightEndPoint)
                                     {
-                                        movableBehaviour.MoveLeft(30f, false, true);
+                                        movableBehaviour.MoveLeft(rotationAngle, false, true);
                                     }
                                     else
                                     {
-                                        movableBehaviour.MoveRight(-30f, false, true);
+                                        movableBehaviour.MoveRight(-rotationAngle, false, true);
                                     }
                                 }
                                 else
                                 {
 
-                                    movableBehaviour.MoveRight(-30f, false, true);
+                                    movableBehaviour.MoveRight(-rotationAngle, false, true);
                                 }
 
                                 isEvaded = true;
@@ -381,19 +380,19 @@ public class RunawayBot : Obstacle
                         {
                             if (charRigidbody.transform.position.x < rightEndPoint)
                             {
-                                movableBehaviour.MoveLeft(30f, false, true);
+                                movableBehaviour.MoveLeft(rotationAngle, false, true);
 
                             }
                             else
                             {
-                                movableBehaviour.MoveRight(-30f, false, true);
+                                movableBehaviour.MoveRight(-rotationAngle, false, true);
 
                             }
                         }
                         else
                         {
 
-                            movableBehaviour.MoveRight(-30f, false, true);
+                            movableBehaviour.MoveRight(-rotationAngle, false, true);
 
                         }
 
@@ -407,14 +406,14 @@ public class RunawayBot : Obstacle
                 if (charRigidbody.transform.position.x < Player.Contollers.level.middleCell)
                 {
 
-                    movableBehaviour.MoveRight(-30f, false, true);
+                    movableBehaviour.MoveRight(-rotationAngle, false, true);
                 }
                 else
                 {
                     if (charRigidbody.transform.position.x > Player.Contollers.level.middleCell)
                     {
 
-                        movableBehaviour.MoveLeft(30f, false, true);
+                        movableBehaviour.MoveLeft(rotationAngle, false, true);
                     }
                 }
             }
@@ -508,19 +507,19 @@ public class RunawayBot : Obstacle
     /// </summary>
     void InitPopupText()
     {
-        text1 = LocaleManager.instance.GetItem("RunawayText1");
-        text2 = LocaleManager.instance.GetItem("RunawayText2");
-        text4 = LocaleManager.instance.GetItem("RunawayText4");
-        text3 = LocaleManager.instance.GetItem("RunawayText3");
+        catchText = LocaleManager.instance.GetItem("RunawayText1");
+        escapedText = LocaleManager.instance.GetItem("RunawayText2");
+        caughtText = LocaleManager.instance.GetItem("RunawayText4");
+        hitText = LocaleManager.instance.GetItem("RunawayText3");
 
         string enemyTitleText = LocaleManager.instance.GetItem(Player.Contollers.level.locationItem.enemyTitle);
 
         string enemyTitleVPText = LocaleManager.instance.GetItem(Player.Contollers.level.locationItem.enemyTitleVP);
         Debug.Log(enemyTitleText + " " + enemyTitleVPText);
 
-        text1 = ConvertToRichText(text1, "color", textHighlighting, enemyTitleVPText);
-        text2 = ConvertToRichText(text2, "color", textHighlighting, enemyTitleText);
-        text4 = ConvertToRichText(text4, "color", textHighlighting, enemyTitleVPText);
+        catchText = ConvertToRichText(catchText, "color", textHighlighting, enemyTitleVPText);
+        escapedText = ConvertToRichText(escapedText, "color", textHighlighting, enemyTitleText);
+        caughtText = ConvertToRichText(caughtText, "color", textHighlighting, enemyTitleVPText);
     }
 
     string ExtractByTag(string source, string tag)
@@ -536,11 +535,7 @@ public class RunawayBot : Obstacle
     }
     string InsertColorTag(string source, Color color)
     {
-        string result = string.Empty;
-
-        result = "<color=" + color.ToHex() + ">" + source + "</color>";
-
-        return result;
+        return "<color=" + color.ToHex() + ">" + source + "</color>";
     }
     string ConvertToRichText(string source, string tag, Color color, string botName)
     {
@@ -607,8 +602,8 @@ public class TransportBot : Obstacle
     private float dieTorque = 0;
     private float targetPosY;
 
-    string text1;
-    string text2;
+    string dodgeText;
+    string escapedText;
 
     private int ammunition;
     private float spawnfrequency;
@@ -681,7 +676,7 @@ public class TransportBot : Obstacle
 
         // add text on visible viewpoint
         Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-        Player.Contollers.level.runawayBotText.text = text1;
+        Player.Contollers.level.runawayBotText.text = dodgeText;
 
         // run animation for frame
         animator.enabled = true;
@@ -702,7 +697,7 @@ public class TransportBot : Obstacle
     {
         // write text at viewpoint
         Player.Contollers.level.runawayBotText.gameObject.SetActive(true);
-        Player.Contollers.level.runawayBotText.text = text2;
+        Player.Contollers.level.runawayBotText.text = escapedText;
 
         isActive = false;
         ObjectPoolExtensions.Recycle(gameObject);
@@ -794,12 +789,12 @@ public class TransportBot : Obstacle
             {
                 if (transform.position.x <= Player.Contollers.level.leftCell)
                 {
-                    movableBehaviour.MoveRight(-30f, false, true);
+                    movableBehaviour.MoveRight(-rotationAngle, false, true);
                 }
                 else
                 {
 
-                    movableBehaviour.MoveLeft(30f, false, true);
+                    movableBehaviour.MoveLeft(rotationAngle, false, true);
                 }
             }
             else
@@ -807,11 +802,11 @@ public class TransportBot : Obstacle
 
                 if (transform.position.x >= Player.Contollers.level.rightCell)
                 {
-                    movableBehaviour.MoveLeft(30f, false, true);
+                    movableBehaviour.MoveLeft(rotationAngle, false, true);
                 }
                 else
                 {
-                    movableBehaviour.MoveRight(-30f, false, true);
+                    movableBehaviour.MoveRight(-rotationAngle, false, true);
 
                 }
 
@@ -839,11 +834,11 @@ public class TransportBot : Obstacle
                     {
                         if (charRigidbody.position.x >= Player.Contollers.level.rightCell)
                         {
-                            movableBehaviour.MoveLeft(30f, true, true);
+                            movableBehaviour.MoveLeft(rotationAngle, true, true);
                         }
                         else
                         {
-                            movableBehaviour.MoveLeft(30f, false, true);
+                            movableBehaviour.MoveLeft(rotationAngle, false, true);
 
                         }
                     }
@@ -852,11 +847,11 @@ public class TransportBot : Obstacle
 
                         if (charRigidbody.position.x < Player.Contollers.level.middleCell)
                         {
-                            movableBehaviour.MoveRight(-30f, false, true);
+                            movableBehaviour.MoveRight(-rotationAngle, false, true);
                         }
                         else
                         {
-                            movableBehaviour.MoveLeft(30f, false, true);
+                            movableBehaviour.MoveLeft(rotationAngle, false, true);
                         }
 
                     }
@@ -865,12 +860,12 @@ public class TransportBot : Obstacle
 
                         if (charRigidbody.position.x < Player.Contollers.level.middleCell)
                         {
-                            movableBehaviour.MoveRight(-30f, true, true);
+                            movableBehaviour.MoveRight(-rotationAngle, true, true);
 
                         }
                         else
                         {
-                            movableBehaviour.MoveRight(-30f, false, true);
+                            movableBehaviour.MoveRight(-rotationAngle, false, true);
                         }
 
 
@@ -965,17 +960,17 @@ public class TransportBot : Obstacle
                                 {
                                     if (charRigidbody.transform.position.x < rightEndPoint)
                                     {
-                                        movableBehaviour.MoveLeft(30f, false, true);
+                                        movableBehaviour.MoveLeft(rotationAngle, false, true);
                                     }
                                     else
                                     {
-                                        movableBehaviour.MoveRight(-30f, false, true);
+                                        movableBehaviour.MoveRight(-rotationAngle, false, true);
                                     }
                                 }
                                 else
                                 {
 
-                                    movableBehaviour.MoveRight(-30f, false, true);
+                                    movableBehaviour.MoveRight(-rotationAngle, false, true);
                                 }
 
                             }
@@ -994,17 +989,17 @@ public class TransportBot : Obstacle
                         {
                             if (charRigidbody.transform.position.x < rightEndPoint)
                             {
-                                movableBehaviour.MoveLeft(30f, false, true);
+                                movableBehaviour.MoveLeft(rotationAngle, false, true);
                             }
                             else
                             {
-                                movableBehaviour.MoveRight(-30f, false, true);
+                                movableBehaviour.MoveRight(-rotationAngle, false, true);
                             }
                         }
                         else
                         {
 
-                            movableBehaviour.MoveRight(-30f, false, true);
+                            movableBehaviour.MoveRight(-rotationAngle, false, true);
                         }
 
                     }
@@ -1017,14 +1012,14 @@ public class TransportBot : Obstacle
                 if (charRigidbody.transform.position.x < Player.Contollers.level.middleCell)
                 {
 
-                    movableBehaviour.MoveRight(-30f, false, true);
+                    movableBehaviour.MoveRight(-rotationAngle, false, true);
                 }
                 else
                 {
                     if (charRigidbody.transform.position.x > Player.Contollers.level.middleCell)
                     {
 
-                        movableBehaviour.MoveLeft(30f, false, true);
+                        movableBehaviour.MoveLeft(rotationAngle, false, true);
                     }
                 }
             }
@@ -1037,12 +1032,12 @@ public class TransportBot : Obstacle
     /// </summary>
     void InitPopupText()
     {
-        text1 = LocaleManager.instance.GetItem("TransportBotText1");
-        text2 = LocaleManager.instance.GetItem("TransportBotText2");
+        dodgeText = LocaleManager.instance.GetItem("TransportBotText1");
+        escapedText = LocaleManager.instance.GetItem("TransportBotText2");
 
-        string scReduceText = LocaleManager.instance.GetItem(Player.Contollers.level.locationItem.throwObjectRP);
+        string throwObjectText = LocaleManager.instance.GetItem(Player.Contollers.level.locationItem.throwObjectRP);
 
-        text1 = ConvertToRichText(text1, "color", textHighlighting, scReduceText);
+        dodgeText = ConvertToRichText(dodgeText, "color", textHighlighting, throwObjectText);
     }
 
     string ExtractByTag(string source, string tag)
@@ -1058,11 +1053,7 @@ public class TransportBot : Obstacle
     }
     string InsertColorTag(string source, Color color)
     {
-        string result = string.Empty;
-
-        result = "<color=" + color.ToHex() + ">" + source + "</color>";
-
-        return result;
+        return "<color=" + color.ToHex() + ">" + source + "</color>";
     }
     string ConvertToRichText(string source, string tag, Color color, string botName)
     {
