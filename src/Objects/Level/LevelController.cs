@@ -39,7 +39,7 @@ public class LevelController : MonoBehaviour
     private List<LevelSegment> mediumSegments = new List<LevelSegment>();
     private List<LevelSegment> hardSegments = new List<LevelSegment>();
 
-    private List<LevelSegment> tmpMainSegments = new List<LevelSegment>();
+    private List<LevelSegment> shuffledSegments = new List<LevelSegment>();
     private List<List<LevelSegment>> segmentSequence = new List<List<LevelSegment>>();
     private List<Difficulty> currentDifficulty = new List<Difficulty>();
 
@@ -180,8 +180,7 @@ public class LevelController : MonoBehaviour
 
         levelBehaviour.AddDecor(ref listObjOnLevel);
 
-        var tmpStartupPoolSize = listObjOnLevel.Count + listBoostOnLevel.Count;
-        ObjectPool.instance.startupPools = new ObjectPool.StartupPool[tmpStartupPoolSize];
+        ObjectPool.instance.startupPools = new ObjectPool.StartupPool[listObjOnLevel.Count + listBoostOnLevel.Count];
 
         if (id == 1)
         {
@@ -344,14 +343,14 @@ public class LevelController : MonoBehaviour
         if (obj != null)
         {
             var path = objList.Keys.First();
-            var tmpObj = obj as GameObject;
+            var prefab = obj as GameObject;
 
             if (!cachedResources.ContainsKey(path))
             {
-                cachedResources.Add(path, tmpObj);
+                cachedResources.Add(path, prefab);
             }
 
-            ObjectPool.instance.startupPools[cellsIndex] = new ObjectPool.StartupPool(objList[path], tmpObj);
+            ObjectPool.instance.startupPools[cellsIndex] = new ObjectPool.StartupPool(objList[path], prefab);
             cellsIndex++;
 
             objList.Remove(path);
@@ -506,9 +505,9 @@ public class LevelController : MonoBehaviour
 
     private void InitializeCellProperties()
     {
-        var r = tileCell.GetComponent<SpriteRenderer>();
-        cellWidth = r.sprite.bounds.size.x;
-        cellHeight = r.sprite.bounds.size.y;
+        var tileRenderer = tileCell.GetComponent<SpriteRenderer>();
+        cellWidth = tileRenderer.sprite.bounds.size.x;
+        cellHeight = tileRenderer.sprite.bounds.size.y;
         leftCell = Player.Contollers.character.transform.position.x - cellWidth;
         middleCell = Player.Contollers.character.transform.position.x;
         rightCell = Player.Contollers.character.transform.position.x + cellWidth;
@@ -680,27 +679,27 @@ public class LevelController : MonoBehaviour
     {
         if (!isSegmentShuffled)
         {
-            tmpMainSegments = new List<LevelSegment>(levelSegments);
-            tmpMainSegments.Shuffle();
+            shuffledSegments = new List<LevelSegment>(levelSegments);
+            shuffledSegments.Shuffle();
 
             var specialSegments = new List<LevelSegment>();
             var regSegments = new List<LevelSegment>();
             var resultSegments = new List<LevelSegment>();
 
-            for (var i = 0; i < tmpMainSegments.Count; i++)
+            for (var i = 0; i < shuffledSegments.Count; i++)
             {
-                var curData = locationItem.GetSegmentData(currentDifficulty[0], tmpMainSegments[i].id);
+                var curData = locationItem.GetSegmentData(currentDifficulty[0], shuffledSegments[i].id);
                 if (curData.blockType == BlockType.Special)
                 {
-                    specialSegments.Add(tmpMainSegments[i]);
+                    specialSegments.Add(shuffledSegments[i]);
                 }
                 else
                 {
-                    regSegments.Add(tmpMainSegments[i]);
+                    regSegments.Add(shuffledSegments[i]);
                 }
             }
 
-            for (int i = 0; i < tmpMainSegments.Count; i++)
+            for (int i = 0; i < shuffledSegments.Count; i++)
             {
                 if (i%3 == 0 && specialSegments.Count > 0 && i > 0)
                 {
@@ -714,7 +713,7 @@ public class LevelController : MonoBehaviour
                 }
             }
 
-            tmpMainSegments = resultSegments;
+            shuffledSegments = resultSegments;
 
             isSegmentShuffled = true;
         }
@@ -724,7 +723,7 @@ public class LevelController : MonoBehaviour
     {
         ShuffleSegments(segmentSequence[0]);
 
-        if (tmpMainSegments.Count <= 0)
+        if (shuffledSegments.Count <= 0)
         {
             isSegmentShuffled = false;
             Debug.Log("GENERATE NEXT DIFFICULTY");
@@ -746,8 +745,8 @@ public class LevelController : MonoBehaviour
 
         if (templateItems.Count == 0)
         {
-            templateItems = new List<GTemplateLibItem>(tmpMainSegments[0].templateItems);
-            segmentData = locationItem.GetSegmentData(currentDifficulty[0], tmpMainSegments[0].id);
+            templateItems = new List<GTemplateLibItem>(shuffledSegments[0].templateItems);
+            segmentData = locationItem.GetSegmentData(currentDifficulty[0], shuffledSegments[0].id);
         }
 
         canSpawnTrigger = true;
@@ -764,7 +763,7 @@ public class LevelController : MonoBehaviour
         {
             templateIterator = 0;
             templateItems.Clear();
-            tmpMainSegments.RemoveAt(0);
+            shuffledSegments.RemoveAt(0);
         }
     }
 
@@ -810,26 +809,26 @@ public class LevelController : MonoBehaviour
                 templateItems.Add(curItem);
             }
 
-            var tmpSegment = new LevelSegment();
-            tmpSegment.id = segmentRoot.segments[j].id;
-            tmpSegment.templateItems = new List<GTemplateLibItem>(templateItems);
+            var segment = new LevelSegment();
+            segment.id = segmentRoot.segments[j].id;
+            segment.templateItems = new List<GTemplateLibItem>(templateItems);
 
             switch (segmentRoot.difficulty)
             {
                 case Difficulty.Tutorial:
-                    tutorialSegment.Add(tmpSegment);
+                    tutorialSegment.Add(segment);
                     break;
                 case Difficulty.First:
-                    firstSegment.Add(tmpSegment);
+                    firstSegment.Add(segment);
                     break;
                 case Difficulty.Simple:
-                    simpleSegment.Add(tmpSegment);
+                    simpleSegment.Add(segment);
                     break;
                 case Difficulty.Medium:
-                    mediumSegments.Add(tmpSegment);
+                    mediumSegments.Add(segment);
                     break;
                 case Difficulty.Hard:
-                    hardSegments.Add(tmpSegment);
+                    hardSegments.Add(segment);
                     break;
             }
             templateItems.Clear();
@@ -896,23 +895,23 @@ public class LevelController : MonoBehaviour
                     var mSpRenderer = obj.GetComponent(typeof(SpriteRenderer)) as SpriteRenderer;
                     mSpRenderer.sortingOrder = -line;
 
-                    var obj1 = obj.GetComponent(typeof(Obstacle)) as Obstacle;
-                    obj1.template = templateItem.id;
-                    obj1.line = i + 1;
+                    var obstacle = obj.GetComponent(typeof(Obstacle)) as Obstacle;
+                    obstacle.template = templateItem.id;
+                    obstacle.line = i + 1;
 
 
                     if (!TutorialManager.Instance.levelTutorialIsComplete && id == 1)
                     {
                         if (path == CELL.LEVEL.FARM.keyPath[2] && ramCount > 0)
                         {
-                            var txtObj = obj1.transform.FindChild("Text").gameObject;
+                            var txtObj = obstacle.transform.FindChild("Text").gameObject;
                             txtObj.SetActive(true);
                             txtObj.GetComponent<Text>().text = LocaleManager.instance.GetItem("TutorialRam");
                             ramCount--;
                         }
                         if (path == CELL.LEVEL.FARM.keyPath[7] && dangerCount > 0)
                         {
-                            var txtObj = obj1.transform.FindChild("Text").gameObject;
+                            var txtObj = obstacle.transform.FindChild("Text").gameObject;
                             txtObj.SetActive(true);
                             txtObj.GetComponent<Text>().text = LocaleManager.instance.GetItem("TutorialNRam");
                             dangerCount--;
@@ -956,9 +955,8 @@ public class LevelController : MonoBehaviour
         {
             if (!isGateSpawned)
             {
-                var start = startGatePos;
                 var curObj = cachedResources[CELL.keyPath[111]];
-                curObj.Spawn(obstaclesRoot, start);
+                curObj.Spawn(obstaclesRoot, startGatePos);
                 isGateSpawned = true;
             }
 
@@ -979,7 +977,7 @@ public class LevelController : MonoBehaviour
     {
         var units = new List<CellUnit>();
 
-        var ratio = 5;
+        var columns = 5;
 
         if (Debug.isDebugBuild && Main.instance.needLevelGrid)
         {
@@ -989,19 +987,19 @@ public class LevelController : MonoBehaviour
 
         rows++;
 
-        for (int i = 0; i < ratio; i++)
+        for (int i = 0; i < columns; i++)
         {
-            var tmpPosition = new Vector3(cellWidth * (i - 2), currentCellY);
+            var columnPosition = new Vector3(cellWidth * (i - 2), currentCellY);
 
             if (Debug.isDebugBuild && Main.instance.needLevelGrid)
             {
-                var tmpGo = (GameObject)Instantiate(tileGO);
-                tmpGo.transform.parent = obstaclesRoot.root;
-                tmpGo.transform.position = tmpPosition;
+                var tile = (GameObject)Instantiate(tileGO);
+                tile.transform.parent = obstaclesRoot.root;
+                tile.transform.position = columnPosition;
 
                 if (i == 2)
                 {
-                    tmpGo.GetComponentInChildren<Text>().text = string.Format("row: {0}", (row + 1))
+                    tile.GetComponentInChildren<Text>().text = string.Format("row: {0}", (row + 1))
                                                                + "\n"
                                                                + string.Format("tmp: {0}", (templateID))
                                                                + "\n"
@@ -1011,15 +1009,15 @@ public class LevelController : MonoBehaviour
 
             if (isEvent)
             {
-                levelBehaviour.CreateEventDecor(units, isLast, tmpPosition, i);
+                levelBehaviour.CreateEventDecor(units, isLast, columnPosition, i);
             }
 
-            if (prevDirtPosY != tmpPosition.y && passLines % dirtFrequency == 0 && !onlyBackground)
+            if (prevDirtPosY != columnPosition.y && passLines % dirtFrequency == 0 && !onlyBackground)
             {
-                var random = UnityEngine.Random.Range(0, ratio);
+                var random = UnityEngine.Random.Range(0, columns);
                 if (random == i)
                 {
-                    var unitTransform = new []{tmpPosition, vecZero, vecOne};
+                    var unitTransform = new []{columnPosition, vecZero, vecOne};
                     if (!isEvent)
                     {
                         units.Add(new CellUnit(RandomCell(1, decorCounts[0], keyPath[backgroundIDs[1]]), unitTransform));
@@ -1028,7 +1026,7 @@ public class LevelController : MonoBehaviour
                     {
                         units.Add(new CellUnit(RandomCell(1, decorCounts[1], keyPath[specialBackgroundIDs[1]]), unitTransform));
                     }
-                    prevDirtPosY = tmpPosition.y;
+                    prevDirtPosY = columnPosition.y;
                 }
             }
         }
@@ -1070,8 +1068,7 @@ public class LevelController : MonoBehaviour
 
     private string RandomCell(int from, int to, string cellKeyPath)
     {
-        var random = UnityEngine.Random.Range(from, to);
-        return cellKeyPath + random;
+        return cellKeyPath + UnityEngine.Random.Range(from, to);
     }
 
     public void ShowCoinDropText(int value, Vector3 pos = default(Vector3))
