@@ -25,7 +25,7 @@ namespace Garmerel.Components.Animation
 
         private bool isPause;
 
-        private int i = 3;
+        private int countdown = 3;
 
         private bool canChangeText = true;
 
@@ -57,7 +57,7 @@ namespace Garmerel.Components.Animation
 
                 if (val < 0.55 && canChangeText)
                 {
-                    if(i == 1)
+                    if(countdown == 1)
                     { 
                         if(goText.Length > 3)
                         {
@@ -72,8 +72,8 @@ namespace Garmerel.Components.Animation
                     }
                     else
                     { 
-                        i--;
-                        label.text = i.ToString();
+                        countdown--;
+                        label.text = countdown.ToString();
                         canChangeText = false;
                     }
                 }
@@ -104,8 +104,8 @@ namespace Garmerel.Components.Animation
 
         public void Reset()
         {
-            i = 3;
-            label.text = i.ToString();
+            countdown = 3;
+            label.text = countdown.ToString();
             Execute();
         }
     }

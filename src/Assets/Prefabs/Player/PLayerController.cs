@@ -472,8 +472,7 @@ public class PlayerController : MonoBehaviour
                 Vector3 convertedTouchPos= Camera.main.ScreenToWorldPoint(touchPosition);
                 Vector3 target = transform.position;
                 target.x = convertedTouchPos.x;
-                Vector3 delta =  Vector3.Lerp(transform.position, target, 0.8f);
-                transform.position = delta;
+                transform.position = Vector3.Lerp(transform.position, target, 0.8f);
             }
         }
     }    
@@ -586,13 +585,13 @@ public class PlayerController : MonoBehaviour
 
     public Animator GetBoostAnim(string goName)
     {
-        Animator animator = null;
+        Animator boostAnim = null;
         for (int i = 0; i < boosts.Length; i++)
         {
             if (boosts[i].name == goName)
-                animator = boosts[i];
+                boostAnim = boosts[i];
         }
 
-        return animator;      
+        return boostAnim;      
     }
 }

@@ -107,7 +107,6 @@ public class PlayerMovement : IMovable {
 
 			if (force) {
 				isLerping = false;
-				isLerping = false;
 				target = new Vector3(prevTargetPos.x,
 									 charRigidbody.transform.position.y + Player.Contollers.level.cellHeight / 2.0f,
 									 charRigidbody.transform.position.z);

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class MesozoicBehaviour : ILevel {
-	Vector3 vec1 = new Vector3(0.0f, 1.24f, 0.0f);
-	Vector3 vec2 = new Vector3(0.0f, -0.5f, 0.0f);
+	Vector3 eventStartOffset = new Vector3(0.0f, 1.24f, 0.0f);
+	Vector3 eventEndOffset = new Vector3(0.0f, -0.5f, 0.0f);
 
 	public void AddDecor(ref Dictionary<int, int> objsOnLevel) {
 		objsOnLevel.Add(111, 1);
@@ -42,9 +42,9 @@ public class MesozoicBehaviour : ILevel {
 	public void CreateEventDecor(List<CellUnit> cellUnits, bool isLast, Vector3 backgroundPos, int i) {
 		if (Player.Contollers.level.isEventStarted && !isLast) return;
 
-		var pos = vec1;
+		var pos = eventStartOffset;
 		if (isLast) {
-			pos = vec2;
+			pos = eventEndOffset;
 			Player.Contollers.level.isEventStarted = false;
 		}
 

@@ -9,7 +9,7 @@ public class Cabage : Boost {
     private Vector3 startPosition;
     private Vector3 endPosition;
     private AnimationCurve curve;
-    private Vector3 vec = new Vector3(0.5f, 0.5f, 1);
+    private Vector3 endScale = new Vector3(0.5f, 0.5f, 1);
     private float delta;
 
     void Awake() {
@@ -52,7 +52,7 @@ public class Cabage : Boost {
             float deltaCurve = curve.Evaluate(timer);
             endPosition = new Vector3(-4.5f, Player.Contollers.character.collider2D.transform.position.y + delta, 1);
             transform.localPosition = Vector3.Lerp(startPosition, endPosition, deltaCurve);
-            transform.localScale = Vector3.Lerp(Vector3.one, vec, deltaCurve);
+            transform.localScale = Vector3.Lerp(Vector3.one, endScale, deltaCurve);
             if (deltaCurve >= 1) {
                 base.DestroyEffect();
                 timer = 0;
