@@ -384,7 +384,7 @@ namespace BaRunner.Tests
 			{
 				Farm(p);
 				Assert.Contains("windows: PausePanel", p.Do("wait 2", "key Escape", "wait 1", "screen"));
-				p.Do("click exitBtn", "wait 1", "click closeBtn", "wait 3", "click closeBtn", "wait 1");
+				p.Do("click exitBtn", "wait 1", "click closeBtn", "wait 3", "click questsWindow(Clone)/closeBtn", "wait 1");
 				Assert.Contains("\"Quit the game?\"", p.Do("key Escape", "wait 1", "screen"));
 			}
 		}
