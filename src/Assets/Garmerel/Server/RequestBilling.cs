@@ -22,7 +22,8 @@ namespace Garmerel.Server
 		protected static Query GetDefaultQuery(string packageName, string sku, string token)
 		{
 			Query query = new Query();
-			string platform = "and";
+			string platform = string.Empty;
+			platform = "and";
 			query.Add("packageName", packageName);
 			query.Add("sku", sku);
 			query.Add("purchaseToken", token);
